@@ -1,8 +1,11 @@
 // Stand-in for the osu! framework (osuTK): plain 2D vector math, written from the ruleset's callers.
 using System;
+using Newtonsoft.Json;
 
 namespace osuTK
 {
+    /// <summary>Serialised (e.g. in a .helper file) as its two fields only.</summary>
+    [JsonObject(MemberSerialization.Fields)]
     public struct Vector2 : IEquatable<Vector2>
     {
         public float X;
