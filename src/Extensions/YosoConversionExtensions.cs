@@ -488,7 +488,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             }
 
             // Position
-            helper.InitialPosition = file.Settings.Position;
+            helper.InitialPosition = file.Settings.Position ?? new float[2];
 
             foreach (var c in cameras)
             {
@@ -1035,13 +1035,12 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             else
             {
                 // Falls back to the first file in the folder whose path contains ".mp3" or ".ogg".
-                // The name is taken after the last backslash.
                 var di = Directory.GetFiles(originalPath);
                 var fileLocation = di.FirstOrDefault(f => f.Contains(".mp3") || f.Contains(".ogg"));
 
                 if (!string.IsNullOrEmpty(fileLocation))
                 {
-                    songName = fileLocation.Substring(fileLocation.LastIndexOf("\\") + 1, fileLocation.Length - (fileLocation.LastIndexOf("\\") + 1));
+                    songName = Path.GetFileName(fileLocation);
                     if (!File.Exists(outputDir + "/" + songName))
                         File.Copy(originalPath + "/" + songName, outputDir + "/" + songName);
 
@@ -1344,8 +1343,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
             if (fileLocation != null)
             {
-                var index = fileLocation.LastIndexOf("\\") + 1;
-                videoName = fileLocation.Substring(index, fileLocation.Length - index);
+                videoName = Path.GetFileName(fileLocation);
             }
 
             if (!string.IsNullOrEmpty(videoName))
