@@ -1,0 +1,10 @@
+// Stand-in for the osu! game: a gameplay modifier.
+namespace osu.Game.Rulesets.Mods
+{
+    public abstract class Mod
+    {
+        public abstract string Name { get; }
+
+        public abstract string Acronym { get; }
+    }
+}
