@@ -17,8 +17,8 @@ namespace osu.Game.Rulesets.Yoso.UI.Settings.Preview
         private const float step_duration = 750;
         private const float width = 360;
         private readonly PreviewWalker walker;
-        private readonly Trail mainTrail;
-        private readonly Trail secondaryTrail;
+        private readonly TrailSprite mainTrail;
+        private readonly TrailSprite secondaryTrail;
         private readonly Container hitGlowProxies;
         private readonly PreviewPath path;
 
