@@ -20,6 +20,9 @@ namespace osu.Framework.IO.Network
 
         private static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
+        // This machine is reached directly, even when a proxy is configured.
+        private static readonly HttpClient loopbackClient = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+
         public string Url { get; set; }
 
         /// <summary>Milliseconds before the request fails with a <see cref="TimeoutException"/>.</summary>
@@ -67,11 +70,12 @@ namespace osu.Framework.IO.Network
 
             try
             {
-                using var request = new HttpRequestMessage(HttpMethod.Get, EffectiveUrl);
+                var uri = new Uri(EffectiveUrl);
+                using var request = new HttpRequestMessage(HttpMethod.Get, uri);
                 request.Headers.UserAgent.ParseAdd("osu-framework-standin/1.0");
                 request.Headers.Accept.ParseAdd(Accept);
 
-                using var response = await client.SendAsync(request, linked.Token).ConfigureAwait(false);
+                using var response = await (uri.IsLoopback ? loopbackClient : client).SendAsync(request, linked.Token).ConfigureAwait(false);
                 ResponseStatusCode = (int)response.StatusCode;
                 responseData = await response.Content.ReadAsByteArrayAsync(linked.Token).ConfigureAwait(false);
 

@@ -25,7 +25,6 @@ namespace osu.Framework.Input.Bindings
 
         protected KeyBindingContainer(SimultaneousBindingMode simultaneousMode = SimultaneousBindingMode.None, KeyCombinationMatchingMode matchingMode = KeyCombinationMatchingMode.Any)
         {
-            RelativeSizeAxes = Axes.Both;
             SimultaneousMode = simultaneousMode;
             MatchingMode = matchingMode;
         }
