@@ -31,7 +31,7 @@ namespace osu.Framework.Graphics.Containers
             else
             {
                 PopOut();
-                FinishTransforms(true);
+                FinishTransforms();
             }
 
             base.LoadComplete();
