@@ -8,7 +8,7 @@ using osu.Game.Rulesets.Scoring.Legacy;
 
 namespace osu.Game.Rulesets
 {
-    public abstract class Ruleset
+    public abstract partial class Ruleset
     {
         public RulesetInfo RulesetInfo { get; }
 
