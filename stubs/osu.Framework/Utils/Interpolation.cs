@@ -46,6 +46,9 @@ namespace osu.Framework.Utils
             return new Color4(val1.R + (val2.R - val1.R) * t, val1.G + (val2.G - val1.G) * t, val1.B + (val2.B - val1.B) * t, val1.A + (val2.A - val1.A) * t);
         }
 
+        public static TValue ValueAt<TValue>(double time, TValue val1, TValue val2, double startTime, double endTime, Easing easing = Easing.None)
+            => ValueAt(time, val1, val2, startTime, endTime, new DefaultEasingFunction(easing));
+
         /// <summary>Any value type: numbers, vectors, colours and values that interpolate themselves.</summary>
         public static TValue ValueAt<TValue, TEasing>(double time, TValue val1, TValue val2, double startTime, double endTime, in TEasing easing)
             where TEasing : IEasingFunction
