@@ -14,6 +14,7 @@ using osu.Framework.Graphics.UserInterface;
 using osu.Framework.Input.Events;
 using osu.Framework.Localisation;
 using osu.Game.Graphics.Backgrounds;
+using osu.Game.Graphics.Sprites;
 using osu.Game.Graphics.UserInterfaceV2;
 using osu.Game.Overlays;
 using osuTK;
@@ -30,6 +31,37 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main
         /// is chosen.
         /// </summary>
         public readonly Bindable<string?> Path = new();
+
+        /// <summary>
+        /// One row: the button that opens the folder picker, and the chosen path beside it.
+        /// </summary>
+        public YosoDirectoryPath()
+        {
+            OsuSpriteText pathText;
+
+            RelativeSizeAxes = Axes.X;
+            Height = 40;
+            ColumnDimensions = new[]
+            {
+                new Dimension(GridSizeMode.AutoSize),
+                new Dimension()
+            };
+            Content = new[]
+            {
+                new Drawable[]
+                {
+                    new OpenFolderButton { ClickAction = this.ShowPopover },
+                    pathText = new OsuSpriteText
+                    {
+                        Anchor = Anchor.CentreLeft,
+                        Origin = Anchor.CentreLeft,
+                        Margin = new MarginPadding { Left = 10 }
+                    }
+                }
+            };
+
+            Path.BindValueChanged(p => pathText.Text = p.NewValue ?? "No folder selected", true);
+        }
 
         private void onNewDirectory(DirectoryInfo directory)
         {
