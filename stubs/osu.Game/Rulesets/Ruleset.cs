@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using osu.Game.Beatmaps;
 using osu.Game.Configuration;
+using osu.Game.Overlays.Settings;
 using osu.Game.Rulesets.Configuration;
 using osu.Game.Rulesets.Replays.Types;
 using osu.Game.Rulesets.Scoring.Legacy;
@@ -26,6 +27,9 @@ namespace osu.Game.Rulesets
         public virtual IConvertibleReplayFrame CreateConvertibleReplayFrame() => null;
 
         public virtual ILegacyScoreSimulator CreateLegacyScoreSimulator() => null;
+
+        /// <summary>The ruleset's section of the settings overlay, or null for none.</summary>
+        public virtual RulesetSettingsSubsection CreateSettings() => null;
     }
 
     public interface ILegacyRuleset
