@@ -6,11 +6,8 @@ namespace osu.Game.Graphics.UserInterface
 {
     public partial class LoadingSpinner : VisibilityContainer
     {
-        public bool WithBox { get; }
-
         public LoadingSpinner(bool withBox = false, bool inverted = false)
         {
-            WithBox = withBox;
             Anchor = Anchor.Centre;
             Origin = Anchor.Centre;
         }
