@@ -1,4 +1,7 @@
 // Stand-in for the osu! game: a timed object of a beatmap, with its hit windows and judgement.
+using System.Threading;
+using osu.Game.Beatmaps;
+using osu.Game.Beatmaps.ControlPoints;
 using osu.Game.Rulesets.Judgements;
 using osu.Game.Rulesets.Scoring;
 using osuTK;
@@ -24,6 +27,13 @@ namespace osu.Game.Rulesets.Objects
         protected virtual HitWindows CreateHitWindows() => new HitWindows();
 
         public virtual Judgement CreateJudgement() => new Judgement();
+
+        /// <summary>Run on each object of a playable beatmap; by default sets the hit windows from the overall difficulty.</summary>
+        public void ApplyDefaults(ControlPointInfo controlPointInfo, BeatmapDifficulty difficulty, CancellationToken cancellationToken = default)
+            => ApplyDefaultsToSelf(controlPointInfo, difficulty);
+
+        protected virtual void ApplyDefaultsToSelf(ControlPointInfo controlPointInfo, BeatmapDifficulty difficulty)
+            => HitWindows?.SetDifficulty(difficulty.OverallDifficulty);
     }
 }
 
