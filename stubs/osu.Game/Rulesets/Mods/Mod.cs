@@ -6,5 +6,19 @@ namespace osu.Game.Rulesets.Mods
         public abstract string Name { get; }
 
         public abstract string Acronym { get; }
+
+        public virtual ModType Type => ModType.Fun;
+
+        public override string ToString() => Acronym;
+    }
+
+    public enum ModType
+    {
+        DifficultyReduction,
+        DifficultyIncrease,
+        Conversion,
+        Automation,
+        Fun,
+        System,
     }
 }
