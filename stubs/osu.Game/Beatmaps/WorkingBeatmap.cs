@@ -56,7 +56,6 @@ namespace osu.Game.Beatmaps
             var read = decoded.BeatmapInfo;
             if (string.IsNullOrEmpty(info.DifficultyName)) info.DifficultyName = read.DifficultyName;
             if (string.IsNullOrEmpty(info.Metadata.Title)) info.Metadata = read.Metadata;
-            info.Ruleset ??= read.Ruleset;
             decoded.BeatmapInfo = info;
             return decoded;
         }

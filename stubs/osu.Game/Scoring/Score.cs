@@ -26,12 +26,11 @@ namespace osu.Game.Scoring
         /// <summary>0..1.</summary>
         public double Accuracy { get; set; } = 1;
 
-        public long TotalScore { get; set; }
         public int MaxCombo { get; set; }
         public bool Passed { get; set; }
         public Dictionary<HitResult, int> Statistics { get; set; } = new Dictionary<HitResult, int>();
         public DateTimeOffset Date { get; set; } = DateTimeOffset.Now;
 
-        public override string ToString() => $"{User}: {Accuracy:P2}, {TotalScore} ({MaxCombo}x)";
+        public override string ToString() => $"{User}: {Accuracy:P2} ({MaxCombo}x)";
     }
 }

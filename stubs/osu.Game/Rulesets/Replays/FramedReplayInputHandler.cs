@@ -24,15 +24,11 @@ namespace osu.Game.Rulesets.Replays
 
         public TFrame CurrentFrame => CurrentFrameIndex >= 0 ? Frames[CurrentFrameIndex] : null;
 
-        public TFrame NextFrame => CurrentFrameIndex + 1 < Frames.Count ? Frames[CurrentFrameIndex + 1] : null;
-
         /// <summary>Null until the first <see cref="SetFrameFromTime"/>.</summary>
         public double? CurrentTime { get; private set; }
 
         /// <summary>When false, important frames are not waited for.</summary>
         public bool FrameAccuratePlayback { get; set; } = true;
-
-        public bool HasFrames => Frames.Count > 0;
 
         protected FramedReplayInputHandler(Replay replay)
         {

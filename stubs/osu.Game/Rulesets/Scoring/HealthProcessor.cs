@@ -88,7 +88,6 @@ namespace osu.Game.Rulesets.Scoring
         public readonly BindableDouble Accuracy = new BindableDouble(1) { MinValue = 0, MaxValue = 1 };
         public readonly BindableInt Combo = new BindableInt();
         public readonly BindableInt HighestCombo = new BindableInt();
-        public readonly Bindable<long> TotalScore = new Bindable<long>();
 
         private readonly Dictionary<HitResult, int> statistics = new Dictionary<HitResult, int>();
         private double baseScore;
@@ -103,7 +102,6 @@ namespace osu.Game.Rulesets.Scoring
             baseScore = maxBaseScore = 0;
             Accuracy.Value = 1;
             Combo.Value = HighestCombo.Value = 0;
-            TotalScore.Value = 0;
         }
 
         protected override void ApplyResultInternal(JudgementResult result)
@@ -116,7 +114,6 @@ namespace osu.Game.Rulesets.Scoring
             baseScore += GetBaseScoreFor(result.Type);
             maxBaseScore += GetBaseScoreFor(result.Judgement.MaxResult);
             Accuracy.Value = maxBaseScore > 0 ? baseScore / maxBaseScore : 1;
-            TotalScore.Value = (long)Math.Round(1_000_000 * Accuracy.Value * JudgedHits / Math.Max(1, MaxHits));
         }
 
         protected virtual double GetBaseScoreFor(HitResult result)
@@ -135,7 +132,6 @@ namespace osu.Game.Rulesets.Scoring
         public void PopulateScore(ScoreInfo score)
         {
             score.Accuracy = Accuracy.Value;
-            score.TotalScore = TotalScore.Value;
             score.MaxCombo = HighestCombo.Value;
             score.Statistics = statistics.ToDictionary(p => p.Key, p => p.Value);
         }

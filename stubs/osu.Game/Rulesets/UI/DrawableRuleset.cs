@@ -107,6 +107,7 @@ namespace osu.Game.Rulesets.UI
         public override IEnumerable<HitObject> Objects => Beatmap.HitObjects;
 
         private Playfield playfield;
+        private DrawableRulesetDependencies dependencies;
 
         public override Playfield Playfield => playfield ??= CreatePlayfield();
 
@@ -122,10 +123,16 @@ namespace osu.Game.Rulesets.UI
 
         protected override IReadOnlyDependencyContainer CreateChildDependencies(IReadOnlyDependencyContainer parent)
         {
-            var dependencies = new DrawableRulesetDependencies(Ruleset, base.CreateChildDependencies(parent));
+            dependencies = new DrawableRulesetDependencies(Ruleset, base.CreateChildDependencies(parent));
             Config = dependencies.RulesetConfigManager;
             dependencies.CacheAs(typeof(DrawableRuleset), this);
             return dependencies;
+        }
+
+        protected override void Dispose(bool isDisposing)
+        {
+            base.Dispose(isDisposing);
+            dependencies?.Dispose();
         }
 
         [BackgroundDependencyLoader]

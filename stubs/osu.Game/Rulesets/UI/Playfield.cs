@@ -24,12 +24,6 @@ namespace osu.Game.Rulesets.UI
 
         public event Action<DrawableHitObject, JudgementResult> NewResult;
 
-        /// <summary>A hit object got a drawable (pooled or not).</summary>
-        public event Action<HitObject> HitObjectUsageBegan;
-
-        /// <summary>A hit object's pooled drawable was given back.</summary>
-        public event Action<HitObject> HitObjectUsageFinished;
-
         private readonly Dictionary<Type, HitObjectPool> pools = new Dictionary<Type, HitObjectPool>();
 
         protected Playfield()
@@ -43,8 +37,6 @@ namespace osu.Game.Rulesets.UI
                 d.OnNewResult += (drawable, result) => NewResult?.Invoke(drawable, result);
                 OnNewDrawableHitObject(d);
             };
-            HitObjectContainer.HitObjectUsageBegan += h => HitObjectUsageBegan?.Invoke(h);
-            HitObjectContainer.HitObjectUsageFinished += h => HitObjectUsageFinished?.Invoke(h);
         }
 
         protected virtual HitObjectContainer CreateHitObjectContainer() => new HitObjectContainer();
@@ -60,8 +52,6 @@ namespace osu.Game.Rulesets.UI
 
         /// <summary>Adds a drawable that is not pooled; it stays in the container.</summary>
         public virtual void Add(DrawableHitObject drawable) => HitObjectContainer.Add(drawable);
-
-        public virtual bool Remove(HitObject hitObject) => HitObjectContainer.Remove(hitObject);
 
         protected virtual HitObjectLifetimeEntry CreateLifetimeEntry(HitObject hitObject) => new HitObjectLifetimeEntry(hitObject);
 
@@ -122,9 +112,6 @@ namespace osu.Game.Rulesets.UI
         internal Func<HitObject, DrawableHitObject> GetPooledDrawable;
         internal Action<DrawableHitObject> NewDrawable;
 
-        public event Action<HitObject> HitObjectUsageBegan;
-        public event Action<HitObject> HitObjectUsageFinished;
-
         public HitObjectContainer()
         {
             RelativeSizeAxes = Axes.Both;
@@ -146,20 +133,6 @@ namespace osu.Game.Rulesets.UI
             hook(drawable);
             if (hitObject != null) drawable.Depth = (float)hitObject.StartTime;
             AddInternal(drawable);
-            if (hitObject != null) HitObjectUsageBegan?.Invoke(hitObject);
-        }
-
-        public bool Remove(HitObject hitObject)
-        {
-            var entry = entries.FirstOrDefault(e => e.HitObject == hitObject);
-            if (entry != null)
-            {
-                if (inUse.ContainsKey(entry)) free(entry);
-                return entries.Remove(entry);
-            }
-
-            var drawable = InternalChildren.OfType<DrawableHitObject>().FirstOrDefault(d => d.HitObject == hitObject);
-            return drawable != null && RemoveInternal(drawable, true);
         }
 
         protected override void Update()
@@ -192,7 +165,6 @@ namespace osu.Game.Rulesets.UI
             drawable.Apply(entry);
 
             inUse[entry] = drawable;
-            HitObjectUsageBegan?.Invoke(entry.HitObject);
         }
 
         private void free(HitObjectLifetimeEntry entry)
@@ -203,8 +175,6 @@ namespace osu.Game.Rulesets.UI
             drawable.Free();
             RemoveInternal(drawable);
             drawable.ReturnToPool?.Invoke();
-
-            HitObjectUsageFinished?.Invoke(entry.HitObject);
         }
 
         private void hook(DrawableHitObject drawable)

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using osu.Framework.Allocation;
 using osu.Framework.Bindables;
+using osu.Framework.Graphics;
+using osu.Framework.Graphics.Containers;
 using osu.Framework.Screens;
 using osu.Framework.Timing;
 using osu.Game.Beatmaps;
@@ -57,6 +59,7 @@ namespace osu.Game.Screens.Play
 
         private readonly List<JudgementResult> results = new List<JudgementResult>();
         private readonly GameplayClock gameplayClock;
+        private readonly Container gameplayContainer;
         private readonly List<Action<RulesetInputManager>> pendingPresses = new List<Action<RulesetInputManager>>();
         private DependencyContainer dependencies;
 
@@ -66,8 +69,9 @@ namespace osu.Game.Screens.Play
             Ruleset = ruleset;
             Mods = mods ?? Array.Empty<Mod>();
 
+            // The player itself keeps the game's clock; what plays runs on gameplay time.
             gameplayClock = new GameplayClock(this);
-            Clock = new FramedClock(gameplayClock);
+            InternalChild = gameplayContainer = new Container { RelativeSizeAxes = Axes.Both, Clock = new FramedClock(gameplayClock) };
         }
 
         protected override IReadOnlyDependencyContainer CreateChildDependencies(IReadOnlyDependencyContainer parent)
@@ -115,7 +119,7 @@ namespace osu.Game.Screens.Play
             foreach (var press in pendingPresses) press(DrawableRuleset.KeyBindingInputManager);
             pendingPresses.Clear();
 
-            AddInternal(DrawableRuleset);
+            gameplayContainer.Add(DrawableRuleset);
         }
 
         private void onNewResult(JudgementResult result)
@@ -146,7 +150,7 @@ namespace osu.Game.Screens.Play
             else pendingPresses.Add(press);
         }
 
-        /// <summary>The game's time minus the time the player's first frame came, plus <see cref="StartTime"/>.</summary>
+        /// <summary>The player's time minus the time of the first frame it was read, plus <see cref="StartTime"/>.</summary>
         private class GameplayClock : IClock
         {
             private readonly HeadlessPlayer player;
@@ -163,7 +167,7 @@ namespace osu.Game.Screens.Play
             {
                 get
                 {
-                    if (player.Parent?.Clock is not IClock parent) return StartTime;
+                    if (player.Clock is not IClock parent) return StartTime;
 
                     offset ??= parent.CurrentTime - StartTime;
                     return parent.CurrentTime - offset.Value;

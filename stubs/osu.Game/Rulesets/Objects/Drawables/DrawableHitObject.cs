@@ -42,9 +42,6 @@ namespace osu.Game.Rulesets.Objects.Drawables
         /// <summary>Raised when the object is judged.</summary>
         public event Action<DrawableHitObject, JudgementResult> OnNewResult;
 
-        /// <summary>Raised when a hit object is applied (after <see cref="OnApply"/>).</summary>
-        public event Action<DrawableHitObject> HitObjectApplied;
-
         /// <summary>True without a hit object, so an empty drawable never waits for judgement.</summary>
         public bool Judged => Result?.HasResult ?? true;
 
@@ -121,7 +118,6 @@ namespace osu.Game.Rulesets.Objects.Drawables
             LifetimeStart = HitObject.StartTime - InitialLifetimeOffset;
 
             OnApply();
-            HitObjectApplied?.Invoke(this);
 
             var state = !Judged ? ArmedState.Idle : Result.IsHit ? ArmedState.Hit : ArmedState.Miss;
 
