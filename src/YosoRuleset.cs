@@ -1,6 +1,20 @@
+using System.Collections.Generic;
+using osu.Framework.Input.Bindings;
+using osu.Game.Configuration;
+using osu.Game.Overlays.Settings;
+using osu.Game.Rulesets.Configuration;
+using osu.Game.Rulesets.Replays.Types;
+using osu.Game.Rulesets.Scoring;
+using osu.Game.Rulesets.Scoring.Legacy;
+using osu.Game.Rulesets.Yoso.Configuration;
+using osu.Game.Rulesets.Yoso.Difficulty;
+using osu.Game.Rulesets.Yoso.Replays;
+using osu.Game.Rulesets.Yoso.Scoring;
+using osu.Game.Rulesets.Yoso.UI.Settings;
+
 namespace osu.Game.Rulesets.Yoso
 {
-    public class YosoRuleset
+    public class YosoRuleset : Ruleset, ILegacyRuleset
     {
         /// <summary>
         /// The .osu "Mode:" of converted beatmaps, and the ruleset's legacy and online id. It must
@@ -19,5 +33,27 @@ namespace osu.Game.Rulesets.Yoso
         /// again.
         /// </summary>
         public const string SUPPORTED_CONVERTER_VERSION = "converter-1";
+
+        public override string Description => "Yoso";
+
+        public override string ShortName => "yoso";
+
+        public int LegacyID => ID;
+
+        public override IRulesetConfigManager CreateConfig(SettingsStore settings) => new YosoRulesetConfigManager(settings, RulesetInfo);
+
+        public override RulesetSettingsSubsection CreateSettings() => new YosoSettingsSubsection(this);
+
+        public override HealthProcessor CreateHealthProcessor(double drainStartTime) => new YosoHealthProcessor();
+
+        public override IConvertibleReplayFrame CreateConvertibleReplayFrame() => new YosoReplayFrame();
+
+        public override ILegacyScoreSimulator CreateLegacyScoreSimulator() => new YosoLegacyScoreSimulator();
+
+        public override IEnumerable<KeyBinding> GetDefaultKeyBindings(int variant = 0) => new[]
+        {
+            new KeyBinding(InputKey.Z, YosoAction.Hit),
+            new KeyBinding(InputKey.X, YosoAction.HitAdditional),
+        };
     }
 }
