@@ -40,6 +40,33 @@ The data folder (default ./yoso-data) keeps the library and the settings between
 
             switch (words.FirstOrDefault())
             {
+                case "convert":
+                    ManagerCommands.Convert(runner, words.ElementAtOrDefault(1), !options.ContainsKey("no-import"));
+                    ManagerCommands.PrintLibrary(game);
+                    return 0;
+
+                case "changelog":
+                    ManagerCommands.Changelog(runner);
+                    return 0;
+
+                case "delete-unsupported":
+                    ManagerCommands.Delete(runner, "Delete unsupported maps");
+                    ManagerCommands.PrintLibrary(game);
+                    return 0;
+
+                case "delete-all":
+                    ManagerCommands.Delete(runner, "Delete all converted maps");
+                    ManagerCommands.PrintLibrary(game);
+                    return 0;
+
+                case "links":
+                    ManagerCommands.Links(runner);
+                    return 0;
+
+                case "settings":
+                    SettingsCommand.Run(runner, options);
+                    return 0;
+
                 default:
                     Console.WriteLine(usage);
                     return words.Count == 0 ? 0 : 1;

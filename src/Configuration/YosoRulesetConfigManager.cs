@@ -18,7 +18,7 @@ namespace osu.Game.Rulesets.Yoso.Configuration
             SetDefault(YosoRulesetSetting.MainPlanetColor, "#ff4040");
             SetDefault(YosoRulesetSetting.SecondaryPlanetColor, "#4080ff");
             // The largest side of a storyboard texture, in pixels.
-            SetDefault(YosoRulesetSetting.MaxTextureSize, 2048, 256, 8192, 256);
+            SetDefault(YosoRulesetSetting.MaxTextureSize, 2048, 256, 8192);
         }
     }
 

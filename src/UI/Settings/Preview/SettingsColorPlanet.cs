@@ -24,7 +24,7 @@ namespace osu.Game.Rulesets.Yoso.UI.Settings.Preview
         private void load(YosoRulesetConfigManager rulesetConfig)
         {
             rulesetConfig.BindWith(setting, hexColour);
-            hexColour.BindValueChanged(c => Body.Colour = Colour4.FromHex(c.NewValue), true);
+            hexColour.BindValueChanged(c => Colour = Colour4.FromHex(c.NewValue), true);
         }
     }
 }

@@ -52,7 +52,8 @@ namespace osu.Game.Rulesets.UI
             SampleStore = new SampleStore();
             CacheAs(typeof(ISampleStore), SampleStore);
 
-            RulesetConfigManager = ruleset.CreateConfig(parent.Get(typeof(SettingsStore)) as SettingsStore);
+            RulesetConfigManager = (parent.Get(typeof(IRulesetConfigCache)) as IRulesetConfigCache)?.GetConfigFor(ruleset)
+                                   ?? ruleset.CreateConfig(parent.Get(typeof(SettingsStore)) as SettingsStore);
 
             if (RulesetConfigManager != null)
             {
