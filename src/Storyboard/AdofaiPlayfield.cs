@@ -30,8 +30,8 @@ namespace osu.Game.Rulesets.Yoso.Storyboard
 
         public IEnumerable<Drawable> Decorations => mainContent.Decorations;
 
-        private readonly AdofaiTransformList<Color4> bgFlashes = new AdofaiTransformList<Color4>(Color4.White);
-        private readonly AdofaiTransformList<Color4> fgFlashes = new AdofaiTransformList<Color4>(Color4.White);
+        private readonly AdofaiTransformList<Color4> bgFlashes = new AdofaiTransformList<Color4>(Color4.Transparent);
+        private readonly AdofaiTransformList<Color4> fgFlashes = new AdofaiTransformList<Color4>(Color4.Transparent);
 
         public IReadOnlyList<Drawable> Children
         {
