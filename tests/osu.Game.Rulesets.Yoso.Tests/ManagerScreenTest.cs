@@ -142,6 +142,20 @@ namespace osu.Game.Rulesets.Yoso.Tests
             Assert.Equal("Song", game.Game.BeatmapManager.GetAllUsableBeatmapSets().Single().Beatmaps[0].Metadata.Title);
         }
 
+        [Fact]
+        public void InfoShowsTheVersionsAndLinksOpenTheirUrls()
+        {
+            using var game = new HeadlessGame();
+            ManagerCommands.Links(game.Runner);
+
+            Assert.Equal(new[] { "https://support.example/posts/planets-faq", "https://links.example/patreon", "https://links.example/boosty", "https://tracker.example/issues" },
+                game.Runner.Host.OpenedUrls);
+
+            var info = game.Runner.Find<YosoInfoPanel>().ChildrenOfType<SpriteText>().Select(t => t.Text).ToList();
+            Assert.Contains($"Ruleset version: {YosoRuleset.RULESET_VERSION}", info);
+            Assert.Contains($"Converter version: {YosoRuleset.SUPPORTED_CONVERTER_VERSION}", info);
+        }
+
         [Theory]
         [InlineData(200)]
         [InlineData(500)]
