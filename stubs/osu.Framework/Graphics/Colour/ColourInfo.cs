@@ -50,6 +50,9 @@ namespace osu.Framework.Graphics.Colour
             }
         }
 
+        /// <summary>The largest alpha of the four corners.</summary>
+        public float MaxAlpha => Math.Max(Math.Max(TopLeft.Alpha, BottomLeft.Alpha), Math.Max(TopRight.Alpha, BottomRight.Alpha));
+
         public ColourInfo MultiplyAlpha(float alpha)
         {
             static SRGBColour mul(SRGBColour c, float a) => new Color4(c.SRGB.R, c.SRGB.G, c.SRGB.B, c.SRGB.A * a);
