@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using osu.Framework.Input.Bindings;
+using osu.Game.Beatmaps;
 using osu.Game.Configuration;
 using osu.Game.Overlays.Settings;
 using osu.Game.Rulesets.Configuration;
 using osu.Game.Rulesets.Replays.Types;
 using osu.Game.Rulesets.Scoring;
 using osu.Game.Rulesets.Scoring.Legacy;
+using osu.Game.Rulesets.Yoso.Beatmaps;
 using osu.Game.Rulesets.Yoso.Configuration;
 using osu.Game.Rulesets.Yoso.Difficulty;
 using osu.Game.Rulesets.Yoso.Replays;
@@ -39,6 +41,8 @@ namespace osu.Game.Rulesets.Yoso
         public override string ShortName => "yoso";
 
         public int LegacyID => ID;
+
+        public override IBeatmapConverter CreateBeatmapConverter(IBeatmap beatmap) => new YosoBeatmapConverter(beatmap, this);
 
         public override IRulesetConfigManager CreateConfig(SettingsStore settings) => new YosoRulesetConfigManager(settings, RulesetInfo);
 

@@ -1,6 +1,11 @@
+using System.Collections.Generic;
 using osu.Framework.Bindables;
 using osu.Framework.Graphics;
+using osu.Game.Rulesets.Yoso.Beatmaps.Legacy;
+using osu.Game.Rulesets.Yoso.Extensions;
 using osu.Game.Rulesets.Yoso.Objects.Drawables.Parts;
+using osuTK;
+using osuTK.Graphics;
 
 namespace osu.Game.Rulesets.Yoso.Objects
 {
@@ -29,15 +34,15 @@ namespace osu.Game.Rulesets.Yoso.Objects
         public readonly Bindable<TileStyle> StyleBindable = new Bindable<TileStyle>(TileStyle.Default);
 
         public double DelayBeforeOutAnimation { get; set; } = 500;
-        public readonly Bindable<OutAnimationType> OutAnimationBindable = new Bindable<OutAnimationType>(OutAnimationType.Fade);
-        public readonly Bindable<InAnimationType> InAnimationBindable = new Bindable<InAnimationType>(InAnimationType.Fade);
+        public readonly Bindable<TrackDisappearAnimation> OutAnimationBindable = new Bindable<TrackDisappearAnimation>(TrackDisappearAnimation.Fade);
+        public readonly Bindable<TrackAppearAnimation> InAnimationBindable = new Bindable<TrackAppearAnimation>(TrackAppearAnimation.Fade);
 
         /// <summary>
-        /// Angles default to 0 and 180 degrees, with an offset of 180 and clockwise direction.
+        /// Angles default to 0 and 180 degrees and a clockwise direction; only a BasicTile has an
+        /// angle offset.
         /// </summary>
-        public readonly Bindable<int> AngleOffsetBinable = new Bindable<int>(180);
-        public readonly Bindable<bool> Clockwise = new BindableBool(true);
-        public readonly Bindable<(int, int)> Angles = new Bindable<(int, int)>((0, 180));
+        public bool Clockwise { get; set; } = true;
+        public readonly Bindable<(float, float)> Angles = new Bindable<(float, float)>((0, 180));
 
         /// <summary>
         /// Camera durations default to 1, so camera changes apply almost instantly unless a tile
@@ -76,23 +81,81 @@ namespace osu.Game.Rulesets.Yoso.Objects
             set => StyleBindable.Value = value;
         }
 
-        public OutAnimationType OutAnimation
+        public TrackDisappearAnimation OutAnimation
         {
             get => OutAnimationBindable.Value;
             set => OutAnimationBindable.Value = value;
         }
 
-        public InAnimationType InAnimation
+        public TrackAppearAnimation InAnimation
         {
             get => InAnimationBindable.Value;
             set => InAnimationBindable.Value = value;
         }
 
-        public int AngleOffset
+        /// <summary>
+        /// A tile converted from a level: its drawable follows the tables below each frame instead
+        /// of the in and out animations.
+        /// </summary>
+        public bool IsLegacy { get; set; }
+
+        public bool UseOutlines { get; set; }
+
+        /// <summary>
+        /// Only a playable tile is judged by a press; any other one is judged when its time passes.
+        /// </summary>
+        public bool Playable { get; set; } = true;
+
+        public bool Hold { get; set; }
+
+        /// <summary>
+        /// The tile right after a hold.
+        /// </summary>
+        public bool HoldEnd { get; set; }
+
+        public int HoldLoops { get; set; }
+
+        public Easing PlanetRotationEasing { get; set; }
+
+        /// <summary>
+        /// The track colour from StartTime on, one entry per colour change of this tile.
+        /// </summary>
+        public AdofaiTransformList<TileColourInfo> ColorTransforms { get; set; } = new AdofaiTransformList<TileColourInfo>(new TileColourInfo { Color = Color4.White, TrackStyle = LegacyTrackStyle.Basic });
+
+        private readonly AdofaiTransformList<float> rotations = new AdofaiTransformList<float>(0);
+        private readonly AdofaiTransformList<float> xOffsets = new AdofaiTransformList<float>(0);
+        private readonly AdofaiTransformList<float> yOffsets = new AdofaiTransformList<float>(0);
+        private readonly AdofaiTransformList<Vector2> scales = new AdofaiTransformList<Vector2>(new Vector2(100));
+        private readonly AdofaiTransformList<float> opacities = new AdofaiTransformList<float>(100);
+
+        /// <summary>
+        /// Each batch changes only the values it has. The batches must come in the order
+        /// TileTransformBatchComparer gives, since the tables are never sorted.
+        /// </summary>
+        public void AddTransforms(IEnumerable<TileTransformBatch> batches)
         {
-            get => AngleOffsetBinable.Value;
-            set => AngleOffsetBinable.Value = value;
+            foreach (var b in batches)
+            {
+                if (b.RotationOffset is float rotation) rotations.Add(rotation, b.StartTime, b.Duration, b.Easing);
+                if (b.XOffset is float x) xOffsets.Add(x, b.StartTime, b.Duration, b.Easing);
+                if (b.YOffset is float y) yOffsets.Add(y, b.StartTime, b.Duration, b.Easing);
+                if (b.Scale is Vector2 scale) scales.Add(scale, b.StartTime, b.Duration, b.Easing);
+                if (b.Opacity is float opacity) opacities.Add(opacity, b.StartTime, b.Duration, b.Easing);
+            }
         }
+
+        public float RotationAtTime(double time) => rotations.ValueAt(time);
+
+        public Vector2 PositionOffsetAtTime(double time) => new Vector2(xOffsets.ValueAt(time), yOffsets.ValueAt(time));
+
+        /// <summary>
+        /// Scale and opacity are percentages: 100 is the tile as it is.
+        /// </summary>
+        public Vector2 ScaleAtTime(double time) => scales.ValueAt(time);
+
+        public float OpacityAtTime(double time) => opacities.ValueAt(time);
+
+        public Vector2 PositionAtTime(double time) => Position + PositionOffsetAtTime(time);
     }
 
     public enum InAnimationType

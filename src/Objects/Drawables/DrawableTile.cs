@@ -5,12 +5,15 @@ using osu.Framework.Allocation;
 using osu.Framework.Bindables;
 using osu.Framework.Graphics;
 using osu.Framework.Graphics.Colour;
+using osu.Framework.Graphics.Containers;
 using osu.Framework.Graphics.Transforms;
 using osu.Framework.Input.Events;
+using osu.Game.Rulesets.Objects.Drawables;
 using osu.Game.Rulesets.Scoring;
 using osu.Game.Rulesets.Yoso.Beatmaps.Legacy;
 using osu.Game.Rulesets.Yoso.Extensions;
 using osu.Game.Rulesets.Yoso.Objects.Drawables.Parts;
+using osu.Game.Rulesets.Yoso.UI;
 using osuTK;
 using osuTK.Graphics;
 
@@ -123,11 +126,11 @@ public abstract partial class DrawableTile<T> : DrawableTile
         if (!userTriggered)
         {
             // Without a press, a miss is applied only after the tile can no longer be hit.
-            if (!HitObject.CanBeHit(timeOffset)) ApplyResult(r => r.Type = HitResult.Miss);
+            if (!HitObject.HitWindows.CanBeHit(timeOffset)) ApplyResult(r => r.Type = HitResult.Miss);
             return;
         }
 
-        HitResult result = HitObject.ResultFor(timeOffset);
+        HitResult result = HitObject.HitWindows.ResultFor(timeOffset);
         // None means the press fell outside the judgeable window, so the tile stays unjudged.
         if (result == HitResult.None) return;
 
@@ -237,5 +240,54 @@ public abstract partial class DrawableTile<T> : DrawableTile
         base.OnFree();
         outAnimation.UnbindFrom(HitObject.OutAnimationBindable);
         inAnimation.UnbindFrom(HitObject.InAnimationBindable);
+    }
+}
+
+/// <summary>
+/// The body, its icon and the hit glow sit in AnimatedContent, which the tile's own animations
+/// move, turn, scale and fade.
+/// </summary>
+public abstract partial class DrawableTile : DrawableYosoHitObject
+{
+    protected readonly Container AnimatedContent;
+    protected readonly DrawableTilePart Body;
+    protected readonly TileIcon TileIcon;
+    protected readonly TileHitGlow HitGlow;
+
+    protected DrawableTile(Tile? h)
+        : base(h)
+    {
+        Anchor = Origin = Anchor.Centre;
+        Size = new Vector2(100);
+
+        InternalChild = AnimatedContent = new Container
+        {
+            Anchor = Anchor.Centre,
+            Origin = Anchor.Centre,
+            RelativeSizeAxes = Axes.Both,
+            Children = new Drawable[]
+            {
+                Body = CreateTileBody(),
+                TileIcon = new TileIcon(),
+                HitGlow = new TileHitGlow { Alpha = 0 },
+            }
+        };
+    }
+
+    protected abstract DrawableTilePart CreateTileBody();
+
+    protected override void UpdateInitialTransforms()
+    {
+        base.UpdateInitialTransforms();
+        HitGlow.FadeOut();
+    }
+
+    protected override void UpdateHitStateTransforms(ArmedState state)
+    {
+        base.UpdateHitStateTransforms(state);
+
+        // The glow lights up when the tile is hit and fades within half a second.
+        if (state == ArmedState.Hit)
+            HitGlow.FadeTo(0.8f).Then().FadeOut(500, Easing.Out);
     }
 }

@@ -1,6 +1,7 @@
 using osu.Framework.Graphics.Containers;
 using osu.Framework.Graphics.Primitives;
 using osu.Framework.Input.Bindings;
+using osu.Framework.Input.Events;
 using osu.Framework.Utils;
 using osu.Game.Audio;
 using osu.Game.Rulesets.Objects.Drawables;
@@ -23,12 +24,12 @@ namespace osu.Game.Rulesets.Yoso.Objects.Drawables
         /// <summary>
         /// Each derived object must decide whether a press of a mode key is consumed by it.
         /// </summary>
-        public abstract bool OnPressed(YosoAction action);
+        public abstract bool OnPressed(KeyBindingPressEvent<YosoAction> action);
 
         /// <summary>
         /// Releases are ignored unless a derived object overrides this.
         /// </summary>
-        public virtual void OnReleased(YosoAction action)
+        public virtual void OnReleased(KeyBindingReleaseEvent<YosoAction> action)
         {
         }
     }
