@@ -1,17 +1,22 @@
+using System;
 using System.Collections.Generic;
 using osu.Framework.Input.Bindings;
 using osu.Game.Beatmaps;
 using osu.Game.Configuration;
 using osu.Game.Overlays.Settings;
 using osu.Game.Rulesets.Configuration;
+using osu.Game.Rulesets.Mods;
 using osu.Game.Rulesets.Replays.Types;
 using osu.Game.Rulesets.Scoring;
 using osu.Game.Rulesets.Scoring.Legacy;
 using osu.Game.Rulesets.Yoso.Beatmaps;
 using osu.Game.Rulesets.Yoso.Configuration;
+using osu.Game.Rulesets.UI;
 using osu.Game.Rulesets.Yoso.Difficulty;
+using osu.Game.Rulesets.Yoso.Mods;
 using osu.Game.Rulesets.Yoso.Replays;
 using osu.Game.Rulesets.Yoso.Scoring;
+using osu.Game.Rulesets.Yoso.UI;
 using osu.Game.Rulesets.Yoso.UI.Settings;
 
 namespace osu.Game.Rulesets.Yoso
@@ -43,6 +48,13 @@ namespace osu.Game.Rulesets.Yoso
         public int LegacyID => ID;
 
         public override IBeatmapConverter CreateBeatmapConverter(IBeatmap beatmap) => new YosoBeatmapConverter(beatmap, this);
+
+        public override DrawableRuleset CreateDrawableRulesetWith(IBeatmap beatmap, IReadOnlyList<Mod> mods = null) => new DrawableYosoRuleset(this, beatmap, mods);
+
+        /// <summary>
+        /// Autoplay is the only mod.
+        /// </summary>
+        public override IEnumerable<Mod> GetModsFor(ModType type) => type == ModType.Automation ? new Mod[] { new YosoModAutoplay() } : Array.Empty<Mod>();
 
         public override IRulesetConfigManager CreateConfig(SettingsStore settings) => new YosoRulesetConfigManager(settings, RulesetInfo);
 
