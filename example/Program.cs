@@ -40,6 +40,7 @@ The data folder (default ./yoso-data) keeps the library and the settings between
 
             switch (words.FirstOrDefault())
             {
+                case "play": return PlayCommand.Run(runner, game, words, options);
                 default:
                     Console.WriteLine(usage);
                     return words.Count == 0 ? 0 : 1;
