@@ -67,6 +67,9 @@ The data folder (default ./yoso-data) keeps the library and the settings between
                     SettingsCommand.Run(runner, options);
                     return 0;
 
+                case "play":
+                    return PlayCommand.Run(runner, game, words, options);
+
                 default:
                     Console.WriteLine(usage);
                     return words.Count == 0 ? 0 : 1;
