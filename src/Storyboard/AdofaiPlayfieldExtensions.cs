@@ -62,13 +62,13 @@ namespace osu.Game.Rulesets.Yoso.Storyboard
 
             foreach (var shake in helper.Shakes)
             {
-                using (playfield.BeginAbsoluteSequence(shake.StartTime))
+                using (playfield.BeginAbsoluteSequence(shake.StartTime, false))
                     playfield.ShakeCamera(shake);
             }
 
             foreach (var background in helper.StoryboardBackgrounds)
             {
-                using (playfield.BeginAbsoluteSequence(background.StartTime))
+                using (playfield.BeginAbsoluteSequence(background.StartTime, false))
                     playfield.ChangeBackgroundTo(new AdofaiBackground { Background = background, Texture = textures.Get(background.Name) });
             }
 
