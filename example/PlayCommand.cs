@@ -11,6 +11,12 @@ using osu.Game.Rulesets.Yoso.Objects;
 using osu.Game.Rulesets.Yoso.UI;
 using osu.Game.Screens.Play;
 using osuTK;
+using osuTK.Graphics;
+using System.Text;
+using osu.Framework.Extensions.Color4Extensions;
+using osu.Framework.Graphics.Shapes;
+using osu.Game.Rulesets.Yoso.Graphics.PostProcessing;
+using osu.Game.Rulesets.Yoso.Storyboard;
 
 namespace Yoso.Example
 {
@@ -61,7 +67,9 @@ namespace Yoso.Example
                     runner.RunFrame(Math.Clamp(time + clockOffset - runner.CurrentTime, 0, runner.FrameLength));
 
                 var camera = new Vector2(playfield.XCameraPositions.ValueAt(time) + playfield.XCameraOffsets.ValueAt(time), playfield.YCameraPositions.ValueAt(time) + playfield.YCameraOffsets.ValueAt(time));
-                places.Add($"blue {format(playfield.GetBluePlanetPosition())}  red {format(playfield.GetRedPlanetPosition())}  camera {format(camera)}");
+                places.Add($"blue {format(playfield.GetBluePlanetPosition())}  red {format(playfield.GetRedPlanetPosition())}  camera {format(camera)}"
+                           + FormattableString.Invariant($" zoom {playfield.Zooms.ValueAt(time):0.#} rotation {playfield.ContentRotations.ValueAt(time):0.#}")
+                           + storyboard(playfield));
             }
 
             runner.RunUntil(() => player.HasCompleted, 60000, "the end of the beatmap");
@@ -75,6 +83,29 @@ namespace Yoso.Example
 
             Console.WriteLine($"Health: {player.HealthProcessor.Health.Value:0.###}  Accuracy: {player.ScoreProcessor.Accuracy.Value:P2}");
             return 0;
+        }
+
+        /// <summary>What the storyboard shows now: decorations alive, filters switched on, and the flash colours.</summary>
+        private static string storyboard(AdofaiPlayfield playfield)
+        {
+            var text = new StringBuilder();
+
+            foreach (var decoration in playfield.Decorations.Where(d => d.IsAlive))
+                text.Append(FormattableString.Invariant($"\n      decoration {format(decoration.Position)} alpha {decoration.Alpha:0.##}"));
+
+            if (playfield.PostProcessingContainer is PostProcessingContainer effects)
+            {
+                foreach (var shader in effects.Shaders.Where(s => s.Enabled))
+                    text.Append(FormattableString.Invariant($"\n      filter {shader.Filter} intensity {shader.GetType().GetProperty("Intensity")?.GetValue(shader) ?? "-"}"));
+            }
+
+            var flashes = playfield.ChildrenOfType<AdofaiStoryboardHandler>().Single().Parent.ChildrenOfType<Box>().Take(1)
+                                   .Concat(playfield.PostProcessingContainer.ChildrenOfType<Box>().Where(b => b.Parent == playfield.PostProcessingContainer).Skip(1));
+            var colours = flashes.Select(b => (Color4)b.Colour).ToList();
+            if (colours.Any(c => c.A > 0))
+                text.Append($"\n      flash background {colours[0].ToHex()} foreground {colours[1].ToHex()}");
+
+            return text.ToString();
         }
 
         // Adding 0 turns a rounded -0 into 0.

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using osu.Framework.Allocation;
+using osu.Framework.Bindables;
 using osu.Framework.Graphics;
+using osu.Game.Beatmaps;
 using osu.Game.Rulesets.UI;
 using osu.Game.Rulesets.Yoso.Beatmaps;
 using osu.Game.Rulesets.Yoso.Beatmaps.Legacy;
@@ -24,6 +27,7 @@ namespace osu.Game.Rulesets.Yoso.UI
         public readonly AdofaiPlayfield AdofaiPlayfield;
 
         private readonly List<Tile> tiles;
+        private readonly AdofaiHelperJson helper;
 
         private readonly Planet bluePlanet;
         private readonly Planet redPlanet;
@@ -33,8 +37,9 @@ namespace osu.Game.Rulesets.Yoso.UI
         public YosoPlayfield(YosoBeatmap beatmap)
         {
             tiles = beatmap.HitObjects.OfType<Tile>().ToList();
+            helper = beatmap.Helper;
 
-            InternalChild = AdofaiPlayfield = new AdofaiPlayfield(true, new List<AdofaiFilter>());
+            InternalChild = AdofaiPlayfield = new AdofaiPlayfield(true, helper.Effects.GetFiltersToCompile());
 
             // Hold paths lie under the tiles; the trails and planets above them.
             for (int i = 0; i + 1 < tiles.Count; i++)
@@ -55,31 +60,18 @@ namespace osu.Game.Rulesets.Yoso.UI
             AdofaiPlayfield.GetBluePlanetPosition = () => positionOf(bluePlanet);
             AdofaiPlayfield.GetRedPlanetPosition = () => positionOf(redPlanet);
 
-            // The camera eases to each tile until the next one is reached. Zoom, rotation and
-            // offsets stay at their defaults.
-            var start = tiles.FirstOrDefault()?.Position ?? Vector2.Zero;
-            AdofaiPlayfield.XCameraPositions = new AdofaiTransformList<float>(start.X);
-            AdofaiPlayfield.YCameraPositions = new AdofaiTransformList<float>(start.Y);
-            AdofaiPlayfield.XCameraOffsets = new AdofaiTransformList<float>(0);
-            AdofaiPlayfield.YCameraOffsets = new AdofaiTransformList<float>(0);
-            AdofaiPlayfield.Zooms = new AdofaiTransformList<float>(100);
-            AdofaiPlayfield.ContentRotations = new AdofaiTransformList<float>(0);
-
-            for (int i = 1; i < tiles.Count; i++)
-            {
-                var tile = tiles[i];
-                double duration = i + 1 < tiles.Count ? tiles[i + 1].StartTime - tile.StartTime : beatmap.ControlPointInfo.TimingPointAt(tile.StartTime).BeatLength;
-
-                // A tile passed at the same time as the next one is not stopped at.
-                if (duration <= 0)
-                    continue;
-
-                AdofaiPlayfield.XCameraPositions.Add(tile.Position.X, tile.StartTime, duration, Easing.Out);
-                AdofaiPlayfield.YCameraPositions.Add(tile.Position.Y, tile.StartTime, duration, Easing.Out);
-            }
-
             if (tiles.Count > 0)
                 AdofaiPlayfield.UpdateCountdown(tiles[0].StartTime, beatmap.ControlPointInfo.TimingPointAt(tiles[0].StartTime).BeatLength);
+        }
+
+        /// <summary>
+        /// The storyboard and the camera come from the level's helper; its images from the beatmap
+        /// set's files, no larger than the texture size setting.
+        /// </summary>
+        [BackgroundDependencyLoader]
+        private void load(IBindable<WorkingBeatmap> workingBeatmap, YosoRulesetConfigManager config)
+        {
+            AdofaiPlayfield.LoadStoryboard(helper, tiles.Select(t => (t.StartTime, t.Position)).ToList(), workingBeatmap.Value, config.Get<int>(YosoRulesetSetting.MaxTextureSize));
         }
 
         protected override void LoadComplete()
