@@ -62,9 +62,10 @@ namespace Yoso.Example
             {
                 double time = tile.StartTime;
 
-                // Gameplay stops at each press, so a frame may end before the time the game's clock reached.
-                while (player.GameplayTime < time - 1e-6)
-                    runner.RunFrame(Math.Clamp(time + clockOffset - runner.CurrentTime, 0, runner.FrameLength));
+                // Gameplay stops at each press, so a frame may end before the time the game's clock reached;
+                // the playfield is sampled once its own clock has reached the tile's time.
+                while (playfield.Time.Current < time)
+                    runner.RunFrame(Math.Clamp(time + clockOffset - runner.CurrentTime, 1e-3, runner.FrameLength));
 
                 var camera = new Vector2(playfield.XCameraPositions.ValueAt(time) + playfield.XCameraOffsets.ValueAt(time), playfield.YCameraPositions.ValueAt(time) + playfield.YCameraOffsets.ValueAt(time));
                 places.Add($"blue {format(playfield.GetBluePlanetPosition())}  red {format(playfield.GetRedPlanetPosition())}  camera {format(camera)}"

@@ -13,6 +13,7 @@ using osu.Game.Rulesets.Yoso.UI;
 using osu.Game.Screens.Play;
 using osuTK;
 using Xunit;
+using Yoso.Example;
 
 namespace osu.Game.Rulesets.Yoso.Tests
 {
@@ -218,6 +219,33 @@ namespace osu.Game.Rulesets.Yoso.Tests
             Assert.Equal(HitResult.Perfect, resultOf(player, tiles[3]).Type);
             Assert.True(resultOf(player, tiles[3]).TimeOffset > 0);
             Assert.Equal(1.0, player.HealthProcessor.Health.Value);
+        }
+
+        [Fact]
+        public void PlayCommandShowsAFlashAtTheTileWhereItStarts()
+        {
+            // Tile 6 is at 1958 ms, where the playfield's clock comes a hair short of the tile's time.
+            using var level = new ImportedLevel("""
+                { "pathData": "RRRRUUUULLLL", "settings": { "version": 12, "bpm": 120, "offset": 100, "zoom": 100, "songFilename": "song.ogg" }, "actions": [
+                    { "floor": 2, "eventType": "Twirl" },
+                    { "floor": 3, "eventType": "SetSpeed", "speedType": "Bpm", "beatsPerMinute": 240 },
+                    { "floor": 6, "eventType": "Flash", "duration": 1, "plane": "Background", "startColor": "ffffff", "startOpacity": 100, "endColor": "ffffff", "endOpacity": 0 } ] }
+                """);
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, PlayCommand.Run(level.Runner, level.Game, new() { "play" }, new()));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            string[] lines = output.ToString().Split('\n');
+            int tile = Array.FindIndex(lines, l => l.StartsWith("Tile   6 at    1958 ms"));
+            Assert.StartsWith("      flash background #ffffff ", lines[tile + 1]);
         }
     }
 }
