@@ -10,7 +10,6 @@ using osu.Game.Graphics.Sprites;
 using osu.Game.Online.Chat;
 using osu.Game.Overlays;
 using osu.Game.Overlays.Settings;
-using osu.Game.Rulesets.Yoso.Data;
 using osu.Game.Rulesets.Yoso.Screens.Main.Panels;
 using osuTK.Graphics;
 
