@@ -70,8 +70,6 @@ namespace osu.Framework.Bindables
             }
         }
 
-        public bool IsDefault => EqualityComparer<T>.Default.Equals(value, Default);
-
         public void SetDefault() => Value = Default;
 
         protected void SetValue(T previousValue, T newValue, Bindable<T> source = null)
@@ -97,30 +95,11 @@ namespace osu.Framework.Bindables
             other.bindings.Add(new WeakReference<Bindable<T>>(this));
         }
 
-        public IBindable<T> BindTarget
-        {
-            set => BindTo(value);
-        }
-
         public void UnbindFrom(IBindable<T> them)
         {
             var other = (Bindable<T>)them;
             bindings.RemoveAll(r => !r.TryGetTarget(out var t) || t == other);
             other.bindings.RemoveAll(r => !r.TryGetTarget(out var t) || t == this);
-        }
-
-        public void UnbindBindings()
-        {
-            foreach (var b in boundCopies()) b.bindings.RemoveAll(r => !r.TryGetTarget(out var t) || t == this);
-            bindings.Clear();
-        }
-
-        public void UnbindEvents() => ValueChanged = null;
-
-        public void UnbindAll()
-        {
-            UnbindEvents();
-            UnbindBindings();
         }
 
         public void BindValueChanged(Action<ValueChangedEvent<T>> onChange, bool runOnceImmediately = false)
@@ -129,8 +108,6 @@ namespace osu.Framework.Bindables
             if (runOnceImmediately)
                 onChange(new ValueChangedEvent<T>(value, value));
         }
-
-        public void TriggerChange() => ValueChanged?.Invoke(new ValueChangedEvent<T>(value, value));
 
         protected virtual Bindable<T> CreateInstance() => new Bindable<T>();
 

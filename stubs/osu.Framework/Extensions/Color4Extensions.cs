@@ -20,12 +20,6 @@ namespace osu.Framework.Extensions.Color4Extensions
             return new Color4(Math.Min(1, colour.R * scale), Math.Min(1, colour.G * scale), Math.Min(1, colour.B * scale), colour.A);
         }
 
-        public static Color4 Darken(this Color4 colour, float amount)
-        {
-            float scale = 1 / (1 + amount);
-            return new Color4(colour.R * scale, colour.G * scale, colour.B * scale, colour.A);
-        }
-
         public static Color4 Opacity(this Color4 colour, float alpha) => new Color4(colour.R, colour.G, colour.B, alpha);
     }
 }

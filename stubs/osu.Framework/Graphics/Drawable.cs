@@ -266,7 +266,7 @@ namespace osu.Framework.Graphics
             {
                 if (scheduler != null) return scheduler;
 
-                lock (this) return scheduler ??= new Scheduler(() => Clock?.CurrentTime ?? 0);
+                lock (this) return scheduler ??= new Scheduler();
             }
         }
 
@@ -415,7 +415,6 @@ namespace osu.Framework.Graphics
 
         protected virtual void Dispose(bool isDisposing)
         {
-            scheduler?.CancelDelayedTasks();
         }
 
         #endregion

@@ -198,21 +198,6 @@ namespace osu.Framework.Screens
         /// <summary>Exits the screen (and any above it) unless one of them blocks.</summary>
         public static void Exit(this IScreen screen) => stackOf(screen).Exit(screen);
 
-        /// <summary>Exits every screen above this one.</summary>
-        public static void MakeCurrent(this IScreen screen)
-        {
-            var stack = stackOf(screen);
-            var list = stack.Screens;
-            int index = -1;
-            for (int i = 0; i < list.Count; i++)
-                if (list[i] == screen) index = i;
-
-            if (index < 0) throw new InvalidOperationException($"{screen} is not in its screen stack.");
-            if (index < list.Count - 1) stack.Exit(list[index + 1]);
-        }
-
-        public static bool IsCurrentScreen(this IScreen screen) => (screen as Screen)?.Stack?.CurrentScreen == screen;
-
         private static ScreenStack stackOf(IScreen screen)
             => (screen as Screen)?.Stack ?? throw new InvalidOperationException($"{screen} is not on a screen stack.");
     }

@@ -7,16 +7,12 @@ namespace osu.Framework.Threading
     public class ScheduledDelegate
     {
         public readonly Action Task;
-        public double ExecutionTime { get; internal set; }
-        public double RepeatInterval { get; internal set; } = -1;
         public bool Cancelled { get; private set; }
         public bool Completed { get; private set; }
 
-        public ScheduledDelegate(Action task, double executionTime = 0, double repeatInterval = -1)
+        public ScheduledDelegate(Action task)
         {
             Task = task;
-            ExecutionTime = executionTime;
-            RepeatInterval = repeatInterval;
         }
 
         public void Cancel() => Cancelled = true;
@@ -26,69 +22,35 @@ namespace osu.Framework.Threading
             if (Cancelled) return;
 
             Task();
-            if (RepeatInterval < 0) Completed = true;
+            Completed = true;
         }
     }
 
     /// <summary>Thread-safe: work may be added from any thread; <see cref="Update"/> runs it on the update thread.</summary>
     public class Scheduler
     {
-        private readonly Func<double> getTime;
         private readonly List<ScheduledDelegate> tasks = new List<ScheduledDelegate>();
 
-        public Scheduler(Func<double> getTime = null)
+        public ScheduledDelegate Add(Action task)
         {
-            this.getTime = getTime ?? (() => 0);
+            var scheduled = new ScheduledDelegate(task);
+            lock (tasks) tasks.Add(scheduled);
+            return scheduled;
         }
 
-        public bool HasPendingTasks
-        {
-            get
-            {
-                lock (tasks) return tasks.Count > 0;
-            }
-        }
-
-        public ScheduledDelegate Add(Action task) => Add(new ScheduledDelegate(task, double.NegativeInfinity));
-
-        public ScheduledDelegate Add(ScheduledDelegate task)
-        {
-            lock (tasks) tasks.Add(task);
-            return task;
-        }
-
-        public ScheduledDelegate AddDelayed(Action task, double timeUntilRun, bool repeat = false)
-            => Add(new ScheduledDelegate(task, getTime() + timeUntilRun, repeat ? timeUntilRun : -1));
-
-        public void CancelDelayedTasks()
-        {
-            lock (tasks)
-            {
-                foreach (var t in tasks)
-                    if (t.ExecutionTime > double.NegativeInfinity) t.Cancel();
-                tasks.RemoveAll(t => t.Cancelled);
-            }
-        }
-
-        /// <summary>Runs every task that is due; tasks added meanwhile wait for the next call. Returns how many ran.</summary>
+        /// <summary>Runs every task added so far; tasks added meanwhile wait for the next call. Returns how many ran.</summary>
         public int Update()
         {
-            double now = getTime();
             ScheduledDelegate[] due;
 
             lock (tasks)
             {
-                tasks.RemoveAll(t => t.Cancelled);
-                due = tasks.FindAll(t => t.ExecutionTime <= now).ToArray();
-                foreach (var t in due)
-                    if (t.RepeatInterval < 0) tasks.Remove(t);
+                due = tasks.FindAll(t => !t.Cancelled).ToArray();
+                tasks.Clear();
             }
 
             foreach (var t in due)
-            {
                 t.RunTask();
-                if (t.RepeatInterval >= 0) t.ExecutionTime = Math.Max(t.ExecutionTime + t.RepeatInterval, now);
-            }
 
             return due.Length;
         }

@@ -21,24 +21,14 @@ namespace osuTK
 
         public static readonly Vector2 Zero = new Vector2(0);
         public static readonly Vector2 One = new Vector2(1);
-        public static readonly Vector2 UnitX = new Vector2(1, 0);
-        public static readonly Vector2 UnitY = new Vector2(0, 1);
 
         public float Length => MathF.Sqrt(X * X + Y * Y);
-        public float LengthSquared => X * X + Y * Y;
-        public Vector2 Normalized => this / Length;
-        public Vector2 PerpendicularLeft => new Vector2(-Y, X);
-        public Vector2 PerpendicularRight => new Vector2(Y, -X);
-
-        public void Normalize() => this = Normalized;
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float blend) => a + (b - a) * blend;
         public static Vector2 Divide(Vector2 vector, float scale) => vector / scale;
         public static Vector2 Divide(Vector2 vector, Vector2 scale) => vector / scale;
         public static float Distance(Vector2 a, Vector2 b) => (a - b).Length;
         public static float Dot(Vector2 a, Vector2 b) => a.X * b.X + a.Y * b.Y;
-        public static Vector2 ComponentMin(Vector2 a, Vector2 b) => new Vector2(MathF.Min(a.X, b.X), MathF.Min(a.Y, b.Y));
-        public static Vector2 ComponentMax(Vector2 a, Vector2 b) => new Vector2(MathF.Max(a.X, b.X), MathF.Max(a.Y, b.Y));
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.X + b.X, a.Y + b.Y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.X - b.X, a.Y - b.Y);
@@ -69,8 +59,6 @@ namespace osuTK
             Y = y;
             Z = z;
         }
-
-        public Vector2 Xy => new Vector2(X, Y);
 
         public bool Equals(Vector3 other) => X == other.X && Y == other.Y && Z == other.Z;
         public override bool Equals(object obj) => obj is Vector3 v && Equals(v);
@@ -104,6 +92,5 @@ namespace osuTK
     public static class MathHelper
     {
         public static float DegreesToRadians(float degrees) => degrees * MathF.PI / 180;
-        public static float RadiansToDegrees(float radians) => radians * 180 / MathF.PI;
     }
 }

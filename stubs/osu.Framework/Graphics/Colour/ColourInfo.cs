@@ -37,8 +37,6 @@ namespace osu.Framework.Graphics.Colour
 
         public static ColourInfo GradientVertical(Color4 top, Color4 bottom) => new ColourInfo { TopLeft = top, TopRight = top, BottomLeft = bottom, BottomRight = bottom };
 
-        public static ColourInfo GradientHorizontal(Color4 left, Color4 right) => new ColourInfo { TopLeft = left, BottomLeft = left, TopRight = right, BottomRight = right };
-
         public bool HasSingleColour => TopLeft.Equals(BottomLeft) && TopLeft.Equals(TopRight) && TopLeft.Equals(BottomRight);
 
         public SRGBColour AverageColour

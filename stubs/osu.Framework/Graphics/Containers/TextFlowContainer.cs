@@ -34,9 +34,5 @@ namespace osu.Framework.Graphics.Containers
             Add(part);
             return part;
         }
-
-        /// <summary>Adds the text on a new line (after a line break when the flow is not empty).</summary>
-        public SpriteText AddParagraph(string text, Action<SpriteText> creationParameters = null)
-            => AddText(Children.Count > 0 ? "\n" + text : text, creationParameters);
     }
 }

@@ -41,8 +41,6 @@ namespace osu.Framework.Graphics.Containers
 
         public override void Hide() => State.Value = Visibility.Hidden;
 
-        public void ToggleVisibility() => State.Value = State.Value == Visibility.Visible ? Visibility.Hidden : Visibility.Visible;
-
         protected virtual void UpdateState(ValueChangedEvent<Visibility> state)
         {
             if (state.NewValue == Visibility.Visible) PopIn();

@@ -33,8 +33,6 @@ namespace osu.Framework.Graphics.Shaders
             FragmentName = fragmentName;
         }
 
-        public IReadOnlyDictionary<string, IUniformBuffer> UniformBlocks => uniformBlocks;
-
         public void Bind() => IsBound = true;
 
         public void Unbind() => IsBound = false;
@@ -83,6 +81,5 @@ namespace osu.Framework.Graphics.Shaders
     public static class VertexShaderDescriptor
     {
         public const string TEXTURE_2 = "Texture2D";
-        public const string TEXTURE_3 = "Texture3D";
     }
 }

@@ -50,16 +50,6 @@ namespace osu.Framework.Graphics.UserInterface
             get => current;
             set => current.Current = value;
         }
-
-        /// <summary>The value as a fraction of the range, from 0 to 1.</summary>
-        public float NormalizedValue
-        {
-            get
-            {
-                double min = double.CreateChecked(current.MinValue), max = double.CreateChecked(current.MaxValue);
-                return max > min ? (float)((double.CreateChecked(current.Value) - min) / (max - min)) : 0;
-            }
-        }
     }
 
     /// <summary>Headless: the colour is picked by setting <see cref="Current"/>.</summary>

@@ -11,7 +11,7 @@ namespace osu.Framework.IO.Network
 {
     /// <summary>
     /// A GET of <see cref="Url"/>. <see cref="Finished"/> or <see cref="Failed"/> fires on the thread that performed it
-    /// (after <see cref="Abort"/>, neither does). A failed request also throws from <see cref="Perform"/> / <see cref="PerformAsync"/>.
+    /// (after <see cref="Abort"/>, neither does). A failed request also throws from <see cref="PerformAsync"/>.
     /// </summary>
     public class WebRequest
     {
@@ -33,8 +33,6 @@ namespace osu.Framework.IO.Network
 
         public bool Completed { get; private set; }
         public bool Aborted { get; private set; }
-
-        public int? ResponseStatusCode { get; private set; }
 
         private readonly CancellationTokenSource abortSource = new CancellationTokenSource();
         private byte[] responseData;
@@ -58,8 +56,6 @@ namespace osu.Framework.IO.Network
 
         protected virtual string Accept => "*/*";
 
-        public void Perform() => PerformAsync().GetAwaiter().GetResult();
-
         public async Task PerformAsync(CancellationToken cancellationToken = default)
         {
             if (Completed) throw new InvalidOperationException("This request was performed before.");
@@ -76,7 +72,6 @@ namespace osu.Framework.IO.Network
                 request.Headers.Accept.ParseAdd(Accept);
 
                 using var response = await (uri.IsLoopback ? loopbackClient : client).SendAsync(request, linked.Token).ConfigureAwait(false);
-                ResponseStatusCode = (int)response.StatusCode;
                 responseData = await response.Content.ReadAsByteArrayAsync(linked.Token).ConfigureAwait(false);
 
                 if (!response.IsSuccessStatusCode)
@@ -108,8 +103,6 @@ namespace osu.Framework.IO.Network
         }
 
         public string GetResponseString() => responseData == null ? null : Encoding.UTF8.GetString(responseData);
-
-        public byte[] GetResponseData() => responseData;
 
         /// <summary>Stops the request; no event fires afterwards.</summary>
         public void Abort()

@@ -1,4 +1,4 @@
-// Stand-in for the osu! framework: a container that turns key presses into action presses for the handlers inside it.
+// Stand-in for the osu! framework: a container that hands action presses to the handlers inside it.
 using System.Collections.Generic;
 using System.Linq;
 using osu.Framework.Graphics;
@@ -28,28 +28,10 @@ namespace osu.Framework.Input.Bindings
             SimultaneousMode = simultaneousMode;
             MatchingMode = matchingMode;
         }
-
-        public abstract IEnumerable<IKeyBinding> DefaultKeyBindings { get; }
-
-        private List<IKeyBinding> keyBindings;
-
-        /// <summary>The bindings in use; <see cref="DefaultKeyBindings"/> until <see cref="ReloadMappings"/> says otherwise.</summary>
-        protected IEnumerable<IKeyBinding> KeyBindings
-        {
-            get
-            {
-                if (keyBindings == null) ReloadMappings();
-                return keyBindings;
-            }
-            set => keyBindings = value?.ToList();
-        }
-
-        protected virtual void ReloadMappings() => KeyBindings = DefaultKeyBindings ?? Enumerable.Empty<IKeyBinding>();
     }
 
     /// <summary>
-    /// Headless: keys come from <see cref="PressKey"/> / <see cref="ReleaseKey"/>, or actions directly from
-    /// <see cref="TriggerPressed"/> / <see cref="TriggerReleased"/>. A press goes to the loaded, alive and present
+    /// Headless: actions come from <see cref="TriggerPressed"/> / <see cref="TriggerReleased"/>. A press goes to the loaded, alive and present
     /// <see cref="IKeyBindingHandler{T}"/> drawables of this subtree, front-most and deepest first, until one returns true;
     /// its release goes to the same drawables.
     /// </summary>
@@ -58,7 +40,6 @@ namespace osu.Framework.Input.Bindings
     {
         private readonly List<T> pressedActions = new List<T>();
         private readonly List<(T action, List<Drawable> receivers)> pressReceivers = new List<(T, List<Drawable>)>();
-        private readonly HashSet<InputKey> pressedKeys = new HashSet<InputKey>();
 
         protected KeyBindingContainer(SimultaneousBindingMode simultaneousMode = SimultaneousBindingMode.None, KeyCombinationMatchingMode matchingMode = KeyCombinationMatchingMode.Any)
             : base(simultaneousMode, matchingMode)
@@ -66,30 +47,6 @@ namespace osu.Framework.Input.Bindings
         }
 
         public IEnumerable<T> PressedActions => pressedActions.ToArray();
-
-        /// <summary>Presses the actions whose key combination is now complete.</summary>
-        public void PressKey(InputKey key)
-        {
-            if (!pressedKeys.Add(key)) return;
-
-            foreach (var binding in KeyBindings.Where(b => b.KeyCombination.Keys.Contains(key) && isHeld(b)).ToArray())
-                TriggerPressed((T)binding.Action);
-        }
-
-        /// <summary>Releases the held actions none of whose key combinations is still complete.</summary>
-        public void ReleaseKey(InputKey key)
-        {
-            if (!pressedKeys.Remove(key)) return;
-
-            foreach (var action in pressedActions.Distinct().ToArray())
-            {
-                var bindings = KeyBindings.Where(b => b.Action is T a && EqualityComparer<T>.Default.Equals(a, action)).ToArray();
-                if (bindings.Length > 0 && !bindings.Any(isHeld))
-                    TriggerReleased(action);
-            }
-        }
-
-        private bool isHeld(IKeyBinding binding) => binding.Action is T && binding.KeyCombination.Keys.Length > 0 && binding.KeyCombination.Keys.All(pressedKeys.Contains);
 
         /// <summary>Presses <paramref name="action"/>; returns whether a handler took it.</summary>
         public bool TriggerPressed(T action)

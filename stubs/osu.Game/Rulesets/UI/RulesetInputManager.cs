@@ -75,7 +75,7 @@ namespace osu.Game.Rulesets.UI
         }
 
         protected virtual RulesetKeyBindingContainer<T> CreateKeyBindingContainer(RulesetInfo ruleset, int variant, SimultaneousBindingMode unique)
-            => new RulesetKeyBindingContainer<T>(ruleset, variant, unique);
+            => new RulesetKeyBindingContainer<T>(unique);
 
         public override ReplayRecorder Recorder
         {
@@ -131,21 +131,14 @@ namespace osu.Game.Rulesets.UI
         }
     }
 
-    /// <summary>The ruleset's actions bound to its default keys (<see cref="Ruleset.GetDefaultKeyBindings"/>).</summary>
+    /// <summary>The ruleset's actions; headless, no key is bound to them.</summary>
     public partial class RulesetKeyBindingContainer<T> : KeyBindingContainer<T>
         where T : struct
     {
-        private readonly RulesetInfo ruleset;
-        private readonly int variant;
-
-        public RulesetKeyBindingContainer(RulesetInfo ruleset, int variant, SimultaneousBindingMode unique)
+        public RulesetKeyBindingContainer(SimultaneousBindingMode unique)
             : base(unique, KeyCombinationMatchingMode.Any)
         {
-            this.ruleset = ruleset;
-            this.variant = variant;
         }
-
-        public override IEnumerable<IKeyBinding> DefaultKeyBindings => ruleset?.CreateInstance().GetDefaultKeyBindings(variant) ?? Enumerable.Empty<IKeyBinding>();
     }
 
     public abstract partial class ReplayRecorder : Drawable
