@@ -112,6 +112,8 @@ namespace osu.Game.Rulesets.Yoso.Extensions
         {
             Values.Add(new AdofaiTransform<T>(startTime, duration, easing, value));
             Count++;
+            // The cached span may end at the new entry now, so the next lookup scans again.
+            startTimeCache = double.PositiveInfinity;
         }
 
         public T ValueAt(double time)

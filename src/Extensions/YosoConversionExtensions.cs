@@ -113,9 +113,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             }
 
             // Holds and pauses must be on TileInfo before populateStartTime, which reads them.
-            // Timing points and every action time below read StartTime, so they must come after
-            // this line.
-            tiles.applyHolds(file, helper).applyPause(file, helper, breakPoints).populateStartTime();
+            // Break points, timing points and every action time below read StartTime, so they
+            // must come after it: applyPause runs once more to place the breaks.
+            tiles.applyHolds(file, helper).applyPause(file, helper, new List<BreakPoint>()).populateStartTime().applyPause(file, helper, breakPoints);
 
             foreach (var t in timingPoints)
             {
@@ -2103,7 +2103,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 string s1 = regex.Substring(3, index - 3);
                 string s2 = regex.Substring(index + 3, regex.Length - 4 - index);
 
-                return new[] { s1 == "null" ? null : (float?)float.Parse(s1), s2 == "null" ? null : (float?)float.Parse(s2) };
+                return new[] { s1 == "null" ? null : (float?)float.Parse(s1, CultureInfo.InvariantCulture), s2 == "null" ? null : (float?)float.Parse(s2, CultureInfo.InvariantCulture) };
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -126,7 +127,9 @@ namespace osu.Game.Rulesets.Yoso.Tests
 
             Assert.Equal(2, helper["TileInfos"]![4]!.Value<double>("Pause"));
             Assert.Equal(250, helper["TileInfos"]![5]!.Value<double>("BeatLength"));
-            Assert.Single(data.BreakPoints);
+            // Floor 4 is hit at 503 ms; the two beat pause is a break 50 ms inside each end.
+            var pause = Assert.Single(data.BreakPoints);
+            Assert.Equal((553, 1453), (pause.StartTime, pause.EndTime));
         }
 
         [Fact]
@@ -135,17 +138,21 @@ namespace osu.Game.Rulesets.Yoso.Tests
             using (var image = new Image<Rgba32>(3, 2))
                 image.SaveAsPng(Path.Combine(levelDir, "deco.png"));
 
+            // A comma-decimal locale reads the level's numbers all the same.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             var (_, helper, _, archive) = convert($$"""
                 { "pathData": "RRRR", "settings": { {{settings}}, "offset": 20, "position": [1, 2] }, "actions": [
                     { "floor": 1, "eventType": "SetFilter", "filter": "Grayscale", "enabled": "Enabled", "intensity": 50, "duration": 0 },
                     { "floor": 2, "eventType": "Flash", "plane": "Foreground", "startColor": "ff0000", "endColor": "ff0000", "endOpacity": 0, "duration": 1 },
-                    { "floor": 2, "eventType": "MoveDecorations", "tag": "b", "duration": 1, "scale": [50, 50], "opacity": 50 },
+                    { "floor": 2, "eventType": "MoveDecorations", "tag": "b", "duration": 1, "scale": [50, 50], "opacity": 50, "positionOffset": [1.5, null] },
                     { "floor": 3, "eventType": "SetText", "tag": "t", "decText": "Bye" } ],
                   "decorations": [
                     { "floor": 1, "eventType": "AddDecoration", "decorationImage": "deco.png", "tag": "a b", "position": [1, 2] },
                     { "floor": 1, "eventType": "AddDecoration", "decorationImage": "hidden.png", "visible": false },
                     { "floor": 1, "eventType": "AddText", "decText": "<b>Hello</b>", "tag": "t" } ] }
                 """);
+            CultureInfo.CurrentCulture = culture;
 
             Assert.Equal(new[] { "abc123.osu", "deco.png", "level.adofai.helper", "song.ogg" }, archive);
             Assert.Equal(new[] { 60f, -120 }, helper["GetInitialPosition"]!.Select(p => ((JProperty)p).Value.Value<float>()));
@@ -160,6 +167,7 @@ namespace osu.Game.Rulesets.Yoso.Tests
             var move = Assert.Single(deco["Transforms"]!);
             // Floor 2 starts at 503 ms, plus the offset of 20 - 20.
             Assert.Equal((503, 500, 50f, 0.5f), (move.Value<int>("StartTime"), move.Value<int>("Duration"), move.Value<float>("ScaleX"), move.Value<float>("Alpha")));
+            Assert.Equal(new float?[] { 1.5f, null }, move["PositionOffset"]!.Values<float?>());
 
             var text = sprites[1]!;
             Assert.True(text.Value<bool>("IsText"));
