@@ -97,7 +97,7 @@ namespace osu.Game.Rulesets.Yoso.Storyboard
                         {
                             float borderTrim = 0.001f; // trimming an extra pixel from the borders to get around seams between tiles
 
-                            textureRectangle = new RectangleF(borderTrim / 2, borderTrim / 2, borderTrim, borderTrim);
+                            textureRectangle = new RectangleF(borderTrim / 2, borderTrim / 2, 1 - borderTrim, 1 - borderTrim);
                         }
                     }
                 }

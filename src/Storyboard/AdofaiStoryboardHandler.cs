@@ -277,7 +277,7 @@ namespace osu.Game.Rulesets.Yoso.Storyboard
             // passes. Inside and outside use opposite comparisons.
             renderer.PushStencilInfo(new StencilInfo(
                 true,
-                inside ? BufferTestFunction.LessThanOrEqual : BufferTestFunction.GreaterThanOrEqual,
+                inside ? BufferTestFunction.LessThanOrEqual : BufferTestFunction.GreaterThan,
                 maskIndex,
                 0xFF,
                 StencilOperation.Keep,

@@ -10,6 +10,7 @@ using osu.Framework.Graphics.Textures;
 using osu.Framework.Utils;
 using osu.Game.Rulesets.Yoso.Configuration;
 using osuTK;
+using System;
 using System.Collections.Generic;
 
 namespace osu.Game.Rulesets.Yoso.UI
@@ -108,10 +109,11 @@ namespace osu.Game.Rulesets.Yoso.UI
             // units no part is made and lastPosition stays put, so small moves add up until they
             // span an interval.
             float pCount = distance / interval;
+            Vector2 start = lastPosition.Value;
 
             for (int i = 1; i <= pCount; i++)
             {
-                lastPosition = Vector2.Lerp(lastPosition.Value, pos, i / pCount);
+                lastPosition = Vector2.Lerp(start, pos, i / pCount);
                 // invalidParts comes from the last Update, and parts only grows, so its indices
                 // always point into parts.
                 if (i - 1 < invalidParts.Count)
@@ -119,6 +121,9 @@ namespace osu.Game.Rulesets.Yoso.UI
                 else
                     parts.Add(new TrailPart(lastPosition.Value, time));
             }
+
+            // The reused slots are taken, so a later call before the next Update doesn't reuse them.
+            invalidParts.RemoveRange(0, Math.Min((int)pCount, invalidParts.Count));
         }
 
         protected override DrawNode CreateDrawNode() => new TrailDrawNode(this);

@@ -80,7 +80,8 @@ namespace osu.Game.Rulesets.Yoso.Tests
                     { "floor": 2, "eventType": "Flash", "plane": "Foreground", "startColor": "ff0000", "endColor": "ff0000", "endOpacity": 50, "duration": 1 },
                     { "floor": 2, "eventType": "MoveCamera", "zoom": 200, "duration": 0 },
                     { "floor": 2, "eventType": "CustomBackground", "bgImage": "bg.png", "color": "0000ff" },
-                    { "floor": 2, "eventType": "MoveDecorations", "tag": "a", "duration": 1, "positionOffset": [2, 0], "opacity": 50 } ],
+                    { "floor": 2, "eventType": "MoveDecorations", "tag": "a", "duration": 1, "positionOffset": [2, 0], "opacity": 50 },
+                    { "floor": 4, "eventType": "CustomBackground", "bgImage": "bg.png", "bgDisplayMode": "Tiled" } ],
                   "decorations": [ { "floor": 1, "eventType": "AddDecoration", "decorationImage": "deco.png", "tag": "a", "position": [1, 2] } ] }
                 """);
 
@@ -119,6 +120,22 @@ namespace osu.Game.Rulesets.Yoso.Tests
             Assert.Equal(("bg.png", 32), (playfield.Background.Background.Name, playfield.Background.Texture.Width));
             Assert.Equal(new Color4(0, 0, 1f, 1f), backgroundColour());
             Assert.Same(playfield.Background.Texture, playfield.ChildrenOfType<AdofaiBackgroundsHandler>().Single().Texture);
+
+            // A tiled background shows all of its image but a thousandth trimmed at the borders.
+            stepTo(1600);
+            var tiled = playfield.ChildrenOfType<AdofaiBackgroundsHandler>().Single().TextureRectangle;
+            Assert.Equal((0.0005f, 0.999f), (tiled.X, tiled.Width));
+        }
+
+        [Fact]
+        public void TransformListUsesAValueAddedAfterALookup()
+        {
+            var list = new AdofaiTransformList<float>(0);
+            list.Add(10, 100);
+            Assert.Equal(10f, list.ValueAt(150));
+
+            list.Add(20, 200);
+            Assert.Equal(20f, list.ValueAt(250));
         }
 
         [Fact]

@@ -49,9 +49,17 @@ namespace osu.Game.Rulesets.Yoso.Storyboard.Downsampling
             if (texture == null)
                 return null;
 
-            // The resize runs on the thread pool. The token only prevents it from starting; a
-            // resize already running is not stopped.
-            return await Task.Run(() => limitTextureUploadSize(texture), cancellationToken).ConfigureAwait(false);
+            // The resize runs on the thread pool. The token only prevents it from starting, and
+            // then the loaded upload is freed; a resize already running is not stopped.
+            try
+            {
+                return await Task.Run(() => limitTextureUploadSize(texture), cancellationToken).ConfigureAwait(false);
+            }
+            catch (OperationCanceledException)
+            {
+                texture.Dispose();
+                throw;
+            }
         }
 
         private TextureUpload limitTextureUploadSize(TextureUpload textureUpload)
