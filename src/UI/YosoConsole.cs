@@ -114,8 +114,9 @@ namespace osu.Game.Rulesets.Yoso.UI
         public void ReplaceLastLineWith(string newLine, Color4? color = null)
         {
             // The last line is disposed at once. Its replacement goes at the end and becomes the
-            // new last line.
-            textFlow.Remove(lastLine, true);
+            // new last line. With no current line, at the start or after Clear, it is only written.
+            if (lastLine != null)
+                textFlow.Remove(lastLine, true);
             WriteLine(newLine, color);
         }
 

@@ -4,9 +4,12 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using osu.Framework.Graphics;
+using osu.Framework.Graphics.Cursor;
 using osu.Framework.Graphics.Sprites;
 using osu.Framework.Screens;
 using osu.Framework.Testing;
+using osu.Game.Graphics.UserInterfaceV2;
 using osu.Game.Overlays.Dialog;
 using osu.Game.Overlays.Settings;
 using osu.Game.Rulesets.Yoso.Screens;
@@ -71,6 +74,8 @@ namespace osu.Game.Rulesets.Yoso.Tests
             Assert.Contains("Errors:", console);
             Assert.Contains(console, l => l.StartsWith("broken.adofai: Can't parse .adofai file.", StringComparison.Ordinal));
             Assert.Contains(screen.ChildrenOfType<FinishState>().Single().ChildrenOfType<SpriteText>(), t => t.Text == "Errors: 1");
+            // The steps before it have faded out and are gone.
+            Assert.IsType<FinishState>(Assert.Single(screen.ChildrenOfType<DrawableConverterState>()));
 
             // The same good folder again: everything in it is already in the library.
             Directory.Delete(Path.Combine(levels, "broken"), true);
@@ -85,9 +90,27 @@ namespace osu.Game.Rulesets.Yoso.Tests
         public void EmptyPathIsReported()
         {
             using var game = new HeadlessGame();
+            // Select, pressed before any folder is picked, leaves none chosen.
+            var screen = ManagerCommands.OpenManager(game.Runner);
+            game.Runner.Click(screen.ChildrenOfType<Drawable>().First(d => d is IHasTooltip t && t.TooltipText == "Select folder with adofai maps"));
+            game.Runner.Click(game.Runner.Find<RoundedButton>(b => b.Text == "Select"));
             ManagerCommands.Convert(game.Runner, null, true);
 
-            Assert.Equal(new[] { "Path is not defined." }, ManagerCommands.ConsoleLines(game.Runner.Find<YosoMainScreen>()));
+            Assert.Equal(new[] { "Path is not defined." }, ManagerCommands.ConsoleLines(screen));
+        }
+
+        [Fact]
+        public void ConversionThatFailsGoesBackToTheFirstStep()
+        {
+            // The converter's output folder can't be made where a file has its name.
+            string levels = makeLevels();
+            File.WriteAllText(Path.Combine(levels, "Yoso_Temp"), "");
+            using var game = new HeadlessGame();
+            ManagerCommands.Convert(game.Runner, levels, true);
+
+            var screen = game.Runner.Find<YosoMainScreen>();
+            Assert.Empty(screen.ChildrenOfType<FinishState>());
+            Assert.Empty(game.Game.BeatmapManager.GetAllUsableBeatmapSets());
         }
 
         [Fact]
@@ -130,6 +153,9 @@ namespace osu.Game.Rulesets.Yoso.Tests
 
             var screen = game.Runner.Find<YosoMainScreen>();
             var button = screen.ChildrenOfType<YosoMaintenancePanel>().Single().ChildrenOfType<SettingsButton>().Single(b => b.Text == "Delete unsupported maps");
+            var deleteAll = screen.ChildrenOfType<YosoMaintenancePanel>().Single().ChildrenOfType<SettingsButton>().Single(b => b.Text == "Delete all converted maps");
+            Assert.Equal(button.DrawWidth, deleteAll.DrawWidth);
+            Assert.True(deleteAll.DrawWidth > 0);
 
             game.Runner.Click(button);
             game.Runner.Click(game.Runner.Find<PopupDialogCancelButton>());

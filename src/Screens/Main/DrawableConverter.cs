@@ -226,7 +226,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main
             LoadComponentAsync(drawableState.With(s => s.Alpha = 0), loaded =>
             {
                 // Both fades last 250 ms, so the old view cross-fades with the new one.
-                currentState?.FadeOut(250, Easing.OutQuint);
+                currentState?.FadeOut(250, Easing.OutQuint).Expire();
                 contentContainer.Add(currentState = loaded);
                 currentState.FadeInFromZero(250, Easing.OutQuint);
             }, (cancellationToken = new CancellationTokenSource()).Token);

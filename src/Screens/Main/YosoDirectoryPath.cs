@@ -63,12 +63,12 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main
             Path.BindValueChanged(p => pathText.Text = p.NewValue ?? "No folder selected", true);
         }
 
-        private void onNewDirectory(DirectoryInfo directory)
+        private void onNewDirectory(DirectoryInfo? directory)
         {
             // The popover closes first, so anything bound to Path reacts with the browser already
             // gone.
             this.HidePopover();
-            Path.Value = directory.FullName;
+            Path.Value = directory?.FullName;
         }
 
         /// <summary>

@@ -162,10 +162,12 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
                         }
 
                         string location = $"{folderName}/{mapName}";
+                        // The scheduled updates run later, so they take the index as it is now.
+                        int mapIndex = currentMapIndex;
                         Schedule(() =>
                         {
                             // This is step 1 of 2, so the sub bar shows 0.5.
-                            setNewProgress(location, "Parsing .adofai file", totalMapCount, currentMapIndex, 2, 1);
+                            setNewProgress(location, "Parsing .adofai file", totalMapCount, mapIndex, 2, 1);
                         });
 
                         AdofaiFile adofai = YosoConversionExtensions.ReadFromFile(map.FilePath);
@@ -180,7 +182,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
 
                         Schedule(() =>
                         {
-                            setNewProgress(location, "Converting", totalMapCount, currentMapIndex, 2, 2);
+                            setNewProgress(location, "Converting", totalMapCount, mapIndex, 2, 2);
                         });
                         var legacy = YosoConversionExtensions.Convert(adofai, set.DirectoryPath);
                         beatmaps.Add((legacy, adofai));
@@ -200,10 +202,11 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
                 }
 
                 string tempOutput = $@"{outputPath}/{folderName}";
-                Schedule(() => setNewProgress(folderName, "Creating output directory", totalMapCount, currentMapIndex, 2, 2));
+                int setMapIndex = currentMapIndex;
+                Schedule(() => setNewProgress(folderName, "Creating output directory", totalMapCount, setMapIndex, 2, 2));
                 Directory.CreateDirectory(tempOutput);
 
-                Schedule(() => setNewProgress(folderName, "Copying media", totalMapCount, currentMapIndex, 2, 2));
+                Schedule(() => setNewProgress(folderName, "Copying media", totalMapCount, setMapIndex, 2, 2));
                 List<string> backgroundNames = new List<string>();
                 List<StoryboardSprite> storyboardSprites = new();
 
@@ -276,7 +279,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
                     return;
                 }
 
-                Schedule(() => setNewProgress(folderName, "Creating archive", totalMapCount, currentMapIndex, 2, 2));
+                Schedule(() => setNewProgress(folderName, "Creating archive", totalMapCount, setMapIndex, 2, 2));
                 // The archive is written into outputPath, next to the per-set temp folders. Those
                 // folders are not imported because only top-level files are picked up.
                 YosoConversionExtensions.CreateArchive(folderName, outputPath, tempOutput);

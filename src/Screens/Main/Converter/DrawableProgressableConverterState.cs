@@ -105,9 +105,9 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
             PrepareForTask();
 
             // The source is assigned before the task starts, so Cancel and Dispose can always
-            // reach it.
+            // reach it. A task that threw ends like a cancelled one, not as a completion.
             runTask((CancellationToken = new CancellationTokenSource()).Token)
-                .ContinueWith(t => onTaskFinish(t.IsCanceled));
+                .ContinueWith(t => onTaskFinish(t.IsCanceled || t.IsFaulted));
         }
 
         protected virtual void PrepareForTask()
@@ -124,9 +124,11 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
 
                 CreateTask(token, tcs);
                 // If CreateTask already called SetCanceled, a second SetResult would throw
-                // InvalidOperationException.
+                // InvalidOperationException. A cancel that CreateTask did not see still cancels.
                 if (!token.IsCancellationRequested)
                     tcs.SetResult(true);
+                else
+                    tcs.TrySetCanceled();
 
                 await Task.Run(() => { });
 

@@ -79,7 +79,8 @@ public partial class MapPreparationState : DrawableProgressableConverterState<Li
                         break;
                     }
 
-                    Schedule(() => setProgress((float)i / directories.Count));
+                    float progress = (float)i / directories.Count;
+                    Schedule(() => setProgress(progress));
 
                     var directory = directories[i];
 
@@ -132,7 +133,8 @@ public partial class MapPreparationState : DrawableProgressableConverterState<Li
                         break;
                     }
 
-                    Schedule(() => setProgress((float)i / directories.Count));
+                    float progress = (float)i / directories.Count;
+                    Schedule(() => setProgress(progress));
                     
                     var directory = directories[i];
 

@@ -32,7 +32,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Panels
             ColumnDimensions = new[]
             {
                 new Dimension(GridSizeMode.Relative, 0.5f),
-                new Dimension(GridSizeMode.AutoSize),
+                new Dimension(),
             },
             RowDimensions = new[]
             {
