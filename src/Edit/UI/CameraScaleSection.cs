@@ -34,6 +34,7 @@ namespace osu.Game.Rulesets.Yoso.Edit.UI
             MaxValue = 5f,
             Precision = 0.1f,
             Default = 1,
+            Value = 1,
         };
         
         /// <summary>
