@@ -47,7 +47,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             }
             else
             {
-                tiles = getTilesFromAray(file.AngleData);
+                tiles = getTilesFromArray(file.AngleData);
             }
 
             var timingPoints = new List<TimingPoint>();
@@ -1518,7 +1518,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             return tiles;
         }
 
-        private static List<LegacyTile> getTilesFromAray(float[] data)
+        private static List<LegacyTile> getTilesFromArray(float[] data)
         {
             if (data == null || data.Length == 0)
             {
