@@ -55,13 +55,13 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
             tiles.populatePlayability().populateAngles(pathData).populateTwirls(file);
 
-            var level = file.Settings.Offset;
+            var offset = file.Settings.Offset;
             var firstTileAngle = tiles[0].AngleOut.GetSafeAngle();
 
-            level -= 20; // just match the timings, idk
+            offset -= 20; // just match the timings, idk
             // Account for adofai starting in the round, required logic for the absurdly annoying Dev's Suite
-            level += (int)((firstTileAngle - 180f) / 180f * (60000 / file.Settings.BPM));
-            file.Settings.Offset = level;
+            offset += (int)((firstTileAngle - 180f) / 180f * (60000 / file.Settings.BPM));
+            file.Settings.Offset = offset;
 
             // Decorations are merged into the action list so they are filtered, timed and sorted
             // like every other event.
@@ -175,7 +175,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 }
             }
 
-            var i1 = 0;
+            var actionIndex = 0;
             var orderedActions = new List<AdofaiAction>();
 
             foreach (var a in actions)
@@ -193,24 +193,24 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     // Only duplicable events on the same floor whose tag the RepeatEvents action
                     // contains are repeated. The RepeatEvents action itself is never added to
                     // orderedActions.
-                    foreach (var i in actions.Where(ia => ia.Floor == a.Floor && canBeDuplicated(ia.EventType) && a.ContainsTag(ia.EventTag)))
+                    foreach (var taggedAction in actions.Where(ia => ia.Floor == a.Floor && canBeDuplicated(ia.EventType) && a.ContainsTag(ia.EventTag)))
                     {
                         for (int j = 1; j <= a.Repetitions; j++)
                         {
-                            var newAction = i.Clone();
+                            var newAction = taggedAction.Clone();
                             // Repeat j lands at the event's own angle offset plus Interval*j beats
                             // after the tile start. With a 500 ms beat, Interval 1 and Repetitions
                             // 2, the copies land at +500 and +1000 ms. The tagged originals are
                             // still emitted separately by the else branch.
-                            newAction.StartTime = actionStartTime + (int)Math.Round((tile.BeatLength * i.AngleOffset) / 180 + (a.Interval * tile.BeatLength * j));
+                            newAction.StartTime = actionStartTime + (int)Math.Round((tile.BeatLength * taggedAction.AngleOffset) / 180 + (a.Interval * tile.BeatLength * j));
                             // Index numbers actions in the order they were created, including
                             // repeats.
-                            newAction.Index = i1;
+                            newAction.Index = actionIndex;
                             newAction.Repeated = true;
 
                             orderedActions.Add(newAction);
 
-                            i1++;
+                            actionIndex++;
                         }
                     }
                 }
@@ -218,11 +218,11 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 {
                     var newAction = a.Clone();
                     newAction.StartTime = actionStartTime + (int)Math.Round((tile.BeatLength * a.AngleOffset) / 180);
-                    newAction.Index = i1;
+                    newAction.Index = actionIndex;
 
                     orderedActions.Add(newAction);
 
-                    i1++;
+                    actionIndex++;
                 }
             }
 
@@ -324,7 +324,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 }
             }
 
-            var recolourT = new List<RecolourTransform>
+            var pathColour = new List<RecolourTransform>
             {
                 new RecolourTransform
                 {
@@ -347,9 +347,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             {
                 // Each ColorTrack ends the previous colour span one floor before it starts, with a
                 // minimum of 0. The last span runs to the final tile.
-                recolourT.Last().EndTile = Math.Max(c.Floor - 1, 0);
+                pathColour.Last().EndTile = Math.Max(c.Floor - 1, 0);
 
-                recolourT.Add(new RecolourTransform
+                pathColour.Add(new RecolourTransform
                 {
                     StartTile = c.Floor,
                     TileColourInfo = new TileColourInfo
@@ -366,21 +366,21 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 });
             }
 
-            recolourT.Last().EndTile = tiles.Count - 1;
+            pathColour.Last().EndTile = tiles.Count - 1;
 
-            helper.PathColour = recolourT;
+            helper.PathColour = pathColour;
 
             foreach (var a in recolors)
             {
                 // StartTile and EndTile hold [offset, relativity]. Start and end are swapped below
                 // if they resolve in reverse.
-                var sFinal = int.Parse(a.StartTile[0].ToString());
-                var sRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), a.StartTile[1].ToString());
-                var eFinal = int.Parse(a.EndTile[0].ToString());
-                var eRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), a.EndTile[1].ToString());
+                var startOffset = int.Parse(a.StartTile[0].ToString());
+                var startRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), a.StartTile[1].ToString());
+                var endOffset = int.Parse(a.EndTile[0].ToString());
+                var endRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), a.EndTile[1].ToString());
 
-                var newStartTile = getFloorNumber(tiles.Count, sRelativity, a.Floor, sFinal);
-                var newEndTile = getFloorNumber(tiles.Count, eRelativity, a.Floor, eFinal);
+                var newStartTile = getFloorNumber(tiles.Count, startRelativity, a.Floor, startOffset);
+                var newEndTile = getFloorNumber(tiles.Count, endRelativity, a.Floor, endOffset);
 
                 helper.RecolourTransforms.Add(new RecolourTransform
                 {
@@ -570,13 +570,13 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
                 var duration = (int)(m.Duration * tile.BeatLength);
 
-                var sFinal = int.Parse(m.StartTile[0].ToString());
-                var sRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), m.StartTile[1].ToString());
-                var eFinal = int.Parse(m.EndTile[0].ToString());
-                var eRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), m.EndTile[1].ToString());
+                var startOffset = int.Parse(m.StartTile[0].ToString());
+                var startRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), m.StartTile[1].ToString());
+                var endOffset = int.Parse(m.EndTile[0].ToString());
+                var endRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), m.EndTile[1].ToString());
 
-                var newStartTile = getFloorNumber(tiles.Count, sRelativity, m.Floor, sFinal);
-                var newEndTile = getFloorNumber(tiles.Count, eRelativity, m.Floor, eFinal);
+                var newStartTile = getFloorNumber(tiles.Count, startRelativity, m.Floor, startOffset);
+                var newEndTile = getFloorNumber(tiles.Count, endRelativity, m.Floor, endOffset);
 
                 var positionOffset = getNullableArrayFromObject(m.PositionOffset);
                 MoveTileTransform moveTileTransform = new MoveTileTransform
