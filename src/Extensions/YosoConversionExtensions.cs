@@ -245,7 +245,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             var decorationMovements = new List<AdofaiAction>();
             var flashes = new List<AdofaiAction>();
             var positionTracks = new List<AdofaiAction>();
-            var offsets = new List<AdofaiAction>();
+            var moveTracks = new List<AdofaiAction>();
             var texts = new List<AdofaiAction>();
             var filters = new List<AdofaiAction>();
 
@@ -301,7 +301,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                         break;
 
                     case AdofaiEventType.MoveTrack:
-                        offsets.Add(a);
+                        moveTracks.Add(a);
                         break;
 
                     case AdofaiEventType.SetText:
@@ -559,7 +559,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             helper.TrackOffsets = trackOffsets;
 
             // Move Tiles
-            foreach (var m in offsets)
+            foreach (var m in moveTracks)
             {
                 var tile = getTileByFloor(tiles, m.Floor);
 
@@ -603,9 +603,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 helper.TileTransforms.Add(moveTileTransform);
             }
 
-            var bpmChangeTime = 60000 / file.Settings.BPM;
-            double bpmT = 60000 / file.Settings.BPM;
-            AdofaiAction bpmC = new AdofaiAction
+            var settingsBeatLength = 60000 / file.Settings.BPM;
+            double animationBeatLength = 60000 / file.Settings.BPM;
+            AdofaiAction animationAction = new AdofaiAction
             {
                 TrackAnimation = file.Settings.TrackAnimation,
                 TrackDisappearAnimation = file.Settings.TrackDisappearAnimation,
@@ -622,14 +622,14 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 {
                     // The latest animation event and its beat length carry forward to every later
                     // tile until the next one.
-                    bpmC = anim;
-                    bpmT = t.BeatLength;
+                    animationAction = anim;
+                    animationBeatLength = t.BeatLength;
                 }
 
                 TrackAnimation trackAnimation = new TrackAnimation
                 {
-                    AppearAnimation = bpmC.TrackAnimation,
-                    DisappearAnimation = bpmC.TrackDisappearAnimation,
+                    AppearAnimation = animationAction.TrackAnimation,
+                    DisappearAnimation = animationAction.TrackDisappearAnimation,
                 };
 
                 if (trackAnimation.AppearAnimation != TrackAppearAnimation.None)
@@ -639,20 +639,20 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     // lead. Others animate over half a beat. With a 500 ms beat and BeatsAhead 3,
                     // Drop starts 3000 ms early for 3000 ms, and others start 1500 ms early for
                     // 250 ms.
-                    var beatsAhead = bpmC.BeatsAhead * (isSpecial ? 2 : 1);
+                    var beatsAhead = animationAction.BeatsAhead * (isSpecial ? 2 : 1);
 
-                    trackAnimation.AppearStartTime = (int)(t.StartTime + file.Settings.Offset - (beatsAhead * bpmT));
-                    trackAnimation.AppearDuration = (int)(isSpecial ? bpmT * beatsAhead : bpmT / 2);
+                    trackAnimation.AppearStartTime = (int)(t.StartTime + file.Settings.Offset - (beatsAhead * animationBeatLength));
+                    trackAnimation.AppearDuration = (int)(isSpecial ? animationBeatLength * beatsAhead : animationBeatLength / 2);
                 }
 
                 if (trackAnimation.DisappearAnimation != TrackDisappearAnimation.None)
                 {
                     // Disappearing starts BeatsBehind beats after the next tile's start. The last
                     // tile uses its own start plus 5000 ms.
-                    trackAnimation.DisappearStartTime = (int)(file.Settings.Offset + (bpmC.BeatsBehind * bpmT) + (i < tiles.Count - 1 ? tiles[i + 1].StartTime : t.StartTime + 5000));
+                    trackAnimation.DisappearStartTime = (int)(file.Settings.Offset + (animationAction.BeatsBehind * animationBeatLength) + (i < tiles.Count - 1 ? tiles[i + 1].StartTime : t.StartTime + 5000));
                     // Disappear length is always half a beat at the settings BPM, whatever BPM is
                     // current.
-                    trackAnimation.DisappearDuration = (int)(bpmChangeTime / 2);
+                    trackAnimation.DisappearDuration = (int)(settingsBeatLength / 2);
                 }
 
                 t.TileInfo.Animation = trackAnimation;
