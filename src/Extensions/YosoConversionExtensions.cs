@@ -795,9 +795,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     MaskingFrontDepth = a.MaskingFrontDepth ?? -1,
                 };
 
-                Vector2 s = a.GetScale() ?? new Vector2(100, 100);
-                storyboardSprite.ScaleX = s.X;
-                storyboardSprite.ScaleY = s.Y;
+                Vector2 scale = a.GetScale() ?? new Vector2(100, 100);
+                storyboardSprite.ScaleX = scale.X;
+                storyboardSprite.ScaleY = scale.Y;
 
                 Vector2 tiling = a.GetDecorationTiling();
                 storyboardSprite.TilingX = (int)tiling.X;
@@ -805,64 +805,64 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
                 // An untagged decoration takes only untagged movements. A tagged one takes every
                 // movement sharing at least one tag.
-                foreach (var i in decorationMovements.Where(e => string.IsNullOrEmpty(a.Tag) ? string.IsNullOrEmpty(e.Tag) : e.HasCommonTag(a.Tags)).Select(i2 => i2.Clone()).ToList())
+                foreach (var movement in decorationMovements.Where(e => string.IsNullOrEmpty(a.Tag) ? string.IsNullOrEmpty(e.Tag) : e.HasCommonTag(a.Tags)).Select(i2 => i2.Clone()).ToList())
                 {
-                    var cT = getTileByFloor(tiles, i.Floor);
+                    var movementTile = getTileByFloor(tiles, movement.Floor);
 
-                    if (cT == null)
+                    if (movementTile == null)
                     {
                         continue;
                     }
 
-                    var d = (int)Math.Round(i.Duration * cT.BeatLength);
+                    var duration = (int)Math.Round(movement.Duration * movementTile.BeatLength);
 
-                    var decT = new DecorationTransform
+                    var transform = new DecorationTransform
                     {
-                        Duration = d,
-                        PositionOffset = getNullableArrayFromObject(i.PositionOffset),
-                        PivotOffset = getNullableArrayFromObject(i.PivotOffset),
-                        ParallaxOffset = getNullableArrayFromObject(i.ParallaxOffset),
-                        RotationOffset = i.GetRotationOffset(),
-                        StartTime = i.StartTime,
-                        Easing = i.Ease.toLazerEasing(),
-                        Parallax = getArrayFromObject(i.Parallax),
-                        MaskingType = i.MaskingType,
-                        UseMaskingDepth = i.UseMaskingDepth.HasValue ? i.UseMaskingDepth.Value == Toggle.Enabled : null,
-                        MaskingBackDepth = i.MaskingBackDepth,
-                        MaskingFrontDepth = i.MaskingFrontDepth,
+                        Duration = duration,
+                        PositionOffset = getNullableArrayFromObject(movement.PositionOffset),
+                        PivotOffset = getNullableArrayFromObject(movement.PivotOffset),
+                        ParallaxOffset = getNullableArrayFromObject(movement.ParallaxOffset),
+                        RotationOffset = movement.GetRotationOffset(),
+                        StartTime = movement.StartTime,
+                        Easing = movement.Ease.toLazerEasing(),
+                        Parallax = getArrayFromObject(movement.Parallax),
+                        MaskingType = movement.MaskingType,
+                        UseMaskingDepth = movement.UseMaskingDepth.HasValue ? movement.UseMaskingDepth.Value == Toggle.Enabled : null,
+                        MaskingBackDepth = movement.MaskingBackDepth,
+                        MaskingFrontDepth = movement.MaskingFrontDepth,
                     };
 
-                    Vector2? s2 = i.GetScale();
-                    if (s2 != null)
+                    Vector2? movementScale = movement.GetScale();
+                    if (movementScale != null)
                     {
-                        decT.ScaleX = s2.Value.X;
-                        decT.ScaleY = s2.Value.Y;
+                        transform.ScaleX = movementScale.Value.X;
+                        transform.ScaleY = movementScale.Value.Y;
                     }
 
-                    if (i.Opacity != null)
+                    if (movement.Opacity != null)
                     {
-                        decT.Alpha = i.Opacity / 100;
+                        transform.Alpha = movement.Opacity / 100;
                     }
 
-                    if (i.Depth != null)
+                    if (movement.Depth != null)
                     {
-                        decT.Depth = new int?(i.Depth.Value);
+                        transform.Depth = movement.Depth.Value;
                     }
 
-                    if (!string.IsNullOrEmpty(i.Color))
+                    if (!string.IsNullOrEmpty(movement.Color))
                     {
-                        decT.Color = fromHex(i.Color);
+                        transform.Color = fromHex(movement.Color);
                     }
 
                     // A null image leaves the image unchanged. An empty string sets an empty image
                     // with size 0,0.
-                    if (i.DecorationImage != null)
+                    if (movement.DecorationImage != null)
                     {
-                        decT.Image = i.DecorationImage;
-                        decT.ImageSize = string.IsNullOrEmpty(i.DecorationImage) ? new[] { 0, 0 } : getImageResolution(imgRes, directoryPath, i.DecorationImage);
+                        transform.Image = movement.DecorationImage;
+                        transform.ImageSize = string.IsNullOrEmpty(movement.DecorationImage) ? new[] { 0, 0 } : getImageResolution(imgRes, directoryPath, movement.DecorationImage);
                     }
 
-                    storyboardSprite.Transforms.Add(decT);
+                    storyboardSprite.Transforms.Add(transform);
                 }
 
                 sprites.Add(storyboardSprite);
@@ -871,9 +871,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             foreach (var m in texts)
             {
                 // A SetText event changes every text sprite whose tag it contains.
-                foreach (var s2 in sprites.Where(s => s.IsText && m.ContainsTag(s.Tag)))
+                foreach (var sprite in sprites.Where(s => s.IsText && m.ContainsTag(s.Tag)))
                 {
-                    s2.TextTransforms.Add(new ChangeTextTransform
+                    sprite.TextTransforms.Add(new ChangeTextTransform
                     {
                         NewText = cleanString(m.DecText),
                         StartTime = m.StartTime,
