@@ -917,15 +917,15 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             // Effects
 
             var effectsDataSet = new EffectsDataSet();
-            var canSetX = true;
+            var lastScrollStill = true;
 
-            var lastX = 0f;
-            var lastY = 0f;
+            var lastSpeedX = 0f;
+            var lastSpeedY = 0f;
 
-            var fracLastX = 0f;
-            var fracLastY = 0f;
+            var lastStartX = 0f;
+            var lastStartY = 0f;
 
-            int fracLastT = 0;
+            int lastScrollTime = 0;
 
             foreach (var f in filters)
             {
@@ -968,11 +968,11 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                         // (elapsed seconds * previous speed / 100 - previous offset), inverted.
                         // With speed 50 and 1000 ms elapsed from offset 0, this gives 1 - 0.5 =
                         // 0.5.
-                        if (!canSetX)
+                        if (!lastScrollStill)
                         {
-                            float beatOffset = (f.StartTime - fracLastT) / 1000f;
-                            float localX = MathExtensions.Fract((-fracLastX) + (beatOffset * lastX) / 100);
-                            float localY = MathExtensions.Fract((-fracLastY) + (beatOffset * lastY) / 100);
+                            float elapsedSeconds = (f.StartTime - lastScrollTime) / 1000f;
+                            float localX = MathExtensions.Fract((-lastStartX) + (elapsedSeconds * lastSpeedX) / 100);
+                            float localY = MathExtensions.Fract((-lastStartY) + (elapsedSeconds * lastSpeedY) / 100);
 
                             localOffset = new Vector2(1f - localX, 1f - localY);
                         }
@@ -980,12 +980,12 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                         effectsDataSet.AddScroll(f.StartTime, x, y, localOffset.X, localOffset.Y);
                         // A stationary scroll resets continuity, so the next one starts at offset
                         // zero.
-                        canSetX = !hasSpeed;
-                        fracLastT = f.StartTime;
-                        lastX = x;
-                        lastY = y;
-                        fracLastX = localOffset.X;
-                        fracLastY = localOffset.Y;
+                        lastScrollStill = !hasSpeed;
+                        lastScrollTime = f.StartTime;
+                        lastSpeedX = x;
+                        lastSpeedY = y;
+                        lastStartX = localOffset.X;
+                        lastStartY = localOffset.Y;
                         break;
                     }
                 }
