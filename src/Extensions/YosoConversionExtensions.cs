@@ -1035,8 +1035,8 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             else
             {
                 // Falls back to the first file in the folder whose path contains ".mp3" or ".ogg".
-                var di = Directory.GetFiles(originalPath);
-                var fileLocation = di.FirstOrDefault(f => f.Contains(".mp3") || f.Contains(".ogg"));
+                var files = Directory.GetFiles(originalPath);
+                var fileLocation = files.FirstOrDefault(f => f.Contains(".mp3") || f.Contains(".ogg"));
 
                 if (!string.IsNullOrEmpty(fileLocation))
                 {
@@ -1283,34 +1283,34 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 {
                     sprites.Add(d.Name);
 
-                    foreach (var d2 in d.Transforms)
+                    foreach (var transform in d.Transforms)
                     {
-                        if (!string.IsNullOrEmpty(d2.Image))
+                        if (!string.IsNullOrEmpty(transform.Image))
                         {
-                            sprites.Add(d2.Image);
+                            sprites.Add(transform.Image);
                         }
                     }
                 }
             }
 
-            var bgs = new HashSet<string>(sprites);
+            var uniqueSprites = new HashSet<string>(sprites);
 
-            foreach (var b in bgs)
+            foreach (var sprite in uniqueSprites)
             {
-                if (string.IsNullOrEmpty(b))
+                if (string.IsNullOrEmpty(sprite))
                 {
                     continue;
                 }
 
-                var bgPath = originalPath + "/" + b;
+                var spritePath = originalPath + "/" + sprite;
 
-                if (!isWithinFolder(originalPath, b) || !isWithinFolder(outputDir, b) || !File.Exists(bgPath))
+                if (!isWithinFolder(originalPath, sprite) || !isWithinFolder(outputDir, sprite) || !File.Exists(spritePath))
                 {
-                    yield return b;
+                    yield return sprite;
                 }
-                else if (!File.Exists(outputDir + "/" + b))
+                else if (!File.Exists(outputDir + "/" + sprite))
                 {
-                    File.Copy(bgPath, outputDir + "/" + b);
+                    File.Copy(spritePath, outputDir + "/" + sprite);
                 }
             }
         }
@@ -1328,18 +1328,18 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 return (string.Empty, getVideoErrorString(AdofaiFileError.None, file.Name));
             }
 
-            var bgPath = originalPath + "/" + videoName;
+            var videoPath = originalPath + "/" + videoName;
 
-            if (isWithinFolder(originalPath, videoName) && isWithinFolder(outputDir, videoName) && File.Exists(bgPath))
+            if (isWithinFolder(originalPath, videoName) && isWithinFolder(outputDir, videoName) && File.Exists(videoPath))
             {
                 if (!File.Exists(outputDir + "/" + videoName))
-                    File.Copy(bgPath, outputDir + "/" + videoName);
+                    File.Copy(videoPath, outputDir + "/" + videoName);
 
                 return (videoName, getVideoErrorString(AdofaiFileError.None, file.Name));
             }
 
-            var di = Directory.GetFiles(originalPath);
-            var fileLocation = di.FirstOrDefault(f => f.Contains(".mp4"));
+            var files = Directory.GetFiles(originalPath);
+            var fileLocation = files.FirstOrDefault(f => f.Contains(".mp4"));
 
             if (fileLocation != null)
             {
@@ -1348,12 +1348,12 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
             if (!string.IsNullOrEmpty(videoName))
             {
-                bgPath = originalPath + "/" + videoName;
+                videoPath = originalPath + "/" + videoName;
 
-                if (isWithinFolder(originalPath, videoName) && isWithinFolder(outputDir, videoName) && File.Exists(bgPath))
+                if (isWithinFolder(originalPath, videoName) && isWithinFolder(outputDir, videoName) && File.Exists(videoPath))
                 {
                     if (!File.Exists(outputDir + "/" + videoName))
-                        File.Copy(bgPath, outputDir + "/" + videoName);
+                        File.Copy(videoPath, outputDir + "/" + videoName);
 
                     return (videoName, getVideoErrorString(AdofaiFileError.MissingFileHasAlternative, file.Name));
                 }
@@ -1378,9 +1378,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
         private static AdofaiFile parse(string path, List<int> linesToSkip = null, string data = null)
         {
             int skippedLines = 0;
-            bool skipped = string.IsNullOrEmpty(data);
+            bool readFromFile = string.IsNullOrEmpty(data);
 
-            if (skipped)
+            if (readFromFile)
             {
                 string readLine;
                 int line = 0;
@@ -1458,7 +1458,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     {
                         // The decorations comma patch applies only when the text came from the
                         // file. A second failure on patched data is thrown, not retried.
-                        if (skipped)
+                        if (readFromFile)
                         {
                             data = data.Replace("\"decorations\":", ",\"decorations\":");
                             result = parse(path, data: data);
