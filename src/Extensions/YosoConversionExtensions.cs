@@ -1651,22 +1651,22 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             int i = 0;
             while (i < tiles.Count)
             {
-                bool isMod = false;
+                bool twirl = false;
 
-                int index = file.Actions.Where(a => a.EventType == AdofaiEventType.Twirl && a.Floor == tiles[i].Floor).Count();
+                int twirlCount = file.Actions.Where(a => a.EventType == AdofaiEventType.Twirl && a.Floor == tiles[i].Floor).Count();
 
-                if (index == 1)
+                if (twirlCount == 1)
                 {
-                    isMod = true;
+                    twirl = true;
                 }
-                else if (index > 1)
+                else if (twirlCount > 1)
                 {
                     // An odd number of Twirl events on a floor flips direction and an even number
-                    // cancels out. The index == 1 branch is the same rule.
-                    isMod = index % 2 == 1;
+                    // cancels out. The twirlCount == 1 branch is the same rule.
+                    twirl = twirlCount % 2 == 1;
                 }
 
-                tiles[i].Twirl = isMod;
+                tiles[i].Twirl = twirl;
                 i++;
             }
 
@@ -1681,12 +1681,12 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     isClockwise = !isClockwise;
                 }
 
-                if (t is LegacyBasicTile t2)
+                if (t is LegacyBasicTile basicTile)
                 {
-                    var aOffset = calculateOffset(isClockwise, new Vector2(t2.AngleIn, t2.AngleOut));
+                    var aOffset = calculateOffset(isClockwise, new Vector2(basicTile.AngleIn, basicTile.AngleOut));
 
-                    t2.AngleOffset = aOffset;
-                    t2.TileInfo.AngleOffset = aOffset;
+                    basicTile.AngleOffset = aOffset;
+                    basicTile.TileInfo.AngleOffset = aOffset;
                 }
 
                 t.Clockwise = isClockwise;
@@ -1724,7 +1724,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             {
                 LegacyTile tile = tiles[i];
 
-                if (tile is LegacyBasicTile t2)
+                if (tile is LegacyBasicTile basicTile)
                 {
                     var pause = file.Actions.FirstOrDefault(a => a.EventType == AdofaiEventType.Pause && a.Floor == tile.Floor);
 
@@ -1736,12 +1736,12 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
                         // On a full 360° tile, a pause longer than one beat is shortened by one
                         // beat. Exactly 6 is restored afterwards, so 3 becomes 2 while 6 stays 6.
-                        if (pauseDuration > 1 && Precision.AlmostEquals((float)t2.AngleOffset, 360f))
+                        if (pauseDuration > 1 && Precision.AlmostEquals(basicTile.AngleOffset, 360f))
                         {
                             pauseDuration--;
                         }
 
-                        if (Precision.AlmostEquals(pause.Duration, 6, 0.0000001) && Precision.AlmostEquals((float)t2.AngleOffset, 360f))
+                        if (Precision.AlmostEquals(pause.Duration, 6, 0.0000001) && Precision.AlmostEquals(basicTile.AngleOffset, 360f))
                         {
                             pauseDuration++;
                         }
@@ -1780,11 +1780,11 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 LegacyTile tile = tiles[i];
                 tile.StartTime = time;
 
-                if (tile is LegacyBasicTile t2)
+                if (tile is LegacyBasicTile basicTile)
                 {
                     // Only basic tiles advance time by their turn. Midspin tiles add only hold or
                     // pause time.
-                    time += t2.AngleOffset / 180 * tile.BeatLength;
+                    time += basicTile.AngleOffset / 180 * tile.BeatLength;
                 }
 
                 // Account for holds
