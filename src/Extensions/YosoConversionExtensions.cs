@@ -539,10 +539,10 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             foreach (var position in positionTracks)
             {
                 var convertedPositions = getArrayFromObject(position.PositionOffset);
-                var pos = position.GetTrackPositionRelativity();
+                var relativeTo = position.GetTrackPositionRelativity();
 
                 // Skips offsets that are relative to this tile and move by zero.
-                if (pos.RelativityTile != TileRelativity.ThisTile || (convertedPositions != null && (convertedPositions[0] != 0 || convertedPositions[1] != 0)))
+                if (relativeTo.RelativityTile != TileRelativity.ThisTile || (convertedPositions != null && (convertedPositions[0] != 0 || convertedPositions[1] != 0)))
                 {
                     trackOffsets.Add(new TrackOffset
                     {
@@ -551,7 +551,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                         Y = getArrayFromObject(position.PositionOffset)?[1] ?? 0,
                         EditorOnly = position.EditorOnly == Toggle.Enabled,
                         JustThisTile = position.JustThisTile == Toggle.Enabled,
-                        RelativeFrom = getFloorNumber(tiles.Count, pos.RelativityTile, position.Floor, pos.StartTile),
+                        RelativeFrom = getFloorNumber(tiles.Count, relativeTo.RelativityTile, position.Floor, relativeTo.StartTile),
                     });
                 }
             }
@@ -703,7 +703,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             helper.Shakes = screenShakes;
 
             // Backgrounds
-            var imgRes = new Dictionary<string, int[]>();
+            var imageSizeCache = new Dictionary<string, int[]>();
 
             if (backgrounds.FirstOrDefault(c => c.Floor == 0) == null)
             {
@@ -718,7 +718,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     UnscaledSize = file.Settings.UnscaledSize,
                     ImageColor = fromHex(file.Settings.BgImageColor),
                     Color = fromHex(file.Settings.BackgroundColor),
-                    OriginalSize = getImageResolution(imgRes, directoryPath, file.Settings.BgImage),
+                    OriginalSize = getImageResolution(imageSizeCache, directoryPath, file.Settings.BgImage),
                 });
             }
 
@@ -735,7 +735,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     UnscaledSize = a.UnscaledSize,
                     ImageColor = fromHex(a.ImageColor),
                     Color = fromHex(a.Color),
-                    OriginalSize = getImageResolution(imgRes, directoryPath, a.BgImage),
+                    OriginalSize = getImageResolution(imageSizeCache, directoryPath, a.BgImage),
                 });
             }
 
@@ -788,7 +788,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     LockRot = a.GetLockRot(),
                     LockScale = a.GetLockScale(),
                     BlendMode = a.BlendMode,
-                    OriginalSize = isText ? new[] { 0, 0 } : getImageResolution(imgRes, directoryPath, imageName),
+                    OriginalSize = isText ? new[] { 0, 0 } : getImageResolution(imageSizeCache, directoryPath, imageName),
                     MaskingType = a.MaskingType ?? 0,
                     UseMaskingDepth = a.UseMaskingDepth == Toggle.Enabled,
                     MaskingBackDepth = a.MaskingBackDepth ?? -1,
@@ -859,7 +859,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     if (movement.DecorationImage != null)
                     {
                         transform.Image = movement.DecorationImage;
-                        transform.ImageSize = string.IsNullOrEmpty(movement.DecorationImage) ? new[] { 0, 0 } : getImageResolution(imgRes, directoryPath, movement.DecorationImage);
+                        transform.ImageSize = string.IsNullOrEmpty(movement.DecorationImage) ? new[] { 0, 0 } : getImageResolution(imageSizeCache, directoryPath, movement.DecorationImage);
                     }
 
                     storyboardSprite.Transforms.Add(transform);
@@ -1090,10 +1090,10 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
                 streamWriter.WriteLine("AudioLeadIn: 0");
 
-                int startTime = file.Settings.PreviewSongStart;
+                int previewTime = file.Settings.PreviewSongStart;
                 // A PreviewSongStart of 0 means unset, so the (adjusted) offset is used as the
                 // preview point.
-                streamWriter.WriteLine($"PreviewTime: {(startTime == 0 ? file.Settings.Offset : startTime)}");
+                streamWriter.WriteLine($"PreviewTime: {(previewTime == 0 ? file.Settings.Offset : previewTime)}");
 
                 streamWriter.WriteLine("Countdown: 0");
 
@@ -1943,20 +1943,20 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
         private static int getFloorNumber(int tileCount, TileRelativity relativity, int eventFloor, int offset)
         {
-            int finalOffset;
+            int floor;
 
             switch (relativity)
             {
                 case TileRelativity.Start:
-                    finalOffset = offset;
+                    floor = offset;
                     break;
 
                 case TileRelativity.ThisTile:
-                    finalOffset = eventFloor + offset;
+                    floor = eventFloor + offset;
                     break;
 
                 case TileRelativity.End:
-                    finalOffset = tileCount - 1 + offset;
+                    floor = tileCount - 1 + offset;
                     break;
 
                 default:
@@ -1965,7 +1965,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
             // Clamped into [0, tileCount - 1]. With 100 tiles, End with -2 gives 97 and Start with
             // 150 gives 99.
-            return Math.Clamp(finalOffset, 0, tileCount - 1);
+            return Math.Clamp(floor, 0, tileCount - 1);
         }
 
         private static LegacyTile getTileByFloor(this List<LegacyTile> tiles, int floor)
@@ -2097,11 +2097,11 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             }
             catch
             {
-                string regex = Regex.Replace(obj.ToString(), @"\t|\n|\r", "");
+                string text = Regex.Replace(obj.ToString(), @"\t|\n|\r", "");
 
-                int index = regex.IndexOf(',');
-                string s1 = regex.Substring(3, index - 3);
-                string s2 = regex.Substring(index + 3, regex.Length - 4 - index);
+                int index = text.IndexOf(',');
+                string s1 = text.Substring(3, index - 3);
+                string s2 = text.Substring(index + 3, text.Length - 4 - index);
 
                 return new[] { s1 == "null" ? null : (float?)float.Parse(s1, CultureInfo.InvariantCulture), s2 == "null" ? null : (float?)float.Parse(s2, CultureInfo.InvariantCulture) };
             }
