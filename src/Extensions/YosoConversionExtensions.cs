@@ -551,7 +551,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                         Y = getArrayFromObject(position.PositionOffset)?[1] ?? 0,
                         EditorOnly = position.EditorOnly == Toggle.Enabled,
                         JustThisTile = position.JustThisTile == Toggle.Enabled,
-                        RelativeFrom = getFloorNumber(tiles.Count, relativeTo.RelativityTile, position.Floor, relativeTo.StartTile),
+                        RelativeFrom = getFloorNumber(tiles.Count, relativeTo.RelativityTile, position.Floor, relativeTo.Offset),
                     });
                 }
             }

@@ -205,7 +205,7 @@ public class AdofaiAction
     /// <summary>
     /// PositionTrack's [offset, tile relativity]; left out, it is this tile.
     /// </summary>
-    public (TileRelativity RelativityTile, int StartTile) GetTrackPositionRelativity()
+    public (TileRelativity RelativityTile, int Offset) GetTrackPositionRelativity()
     {
         if (RelativeTo is JArray array && array.Count >= 2)
             return (Enum.Parse<TileRelativity>(array[1].ToString()), array[0].Value<int>());
