@@ -47,7 +47,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             }
             else
             {
-                tiles = getTilesFromAray(file.AngleData);
+                tiles = getTilesFromArray(file.AngleData);
             }
 
             var timingPoints = new List<TimingPoint>();
@@ -55,13 +55,13 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
             tiles.populatePlayability().populateAngles(pathData).populateTwirls(file);
 
-            var level = file.Settings.Offset;
+            var offset = file.Settings.Offset;
             var firstTileAngle = tiles[0].AngleOut.GetSafeAngle();
 
-            level -= 20; // just match the timings, idk
+            offset -= 20; // just match the timings, idk
             // Account for adofai starting in the round, required logic for the absurdly annoying Dev's Suite
-            level += (int)((firstTileAngle - 180f) / 180f * (60000 / file.Settings.BPM));
-            file.Settings.Offset = level;
+            offset += (int)((firstTileAngle - 180f) / 180f * (60000 / file.Settings.BPM));
+            file.Settings.Offset = offset;
 
             // Decorations are merged into the action list so they are filtered, timed and sorted
             // like every other event.
@@ -175,7 +175,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 }
             }
 
-            var i1 = 0;
+            var actionIndex = 0;
             var orderedActions = new List<AdofaiAction>();
 
             foreach (var a in actions)
@@ -193,24 +193,24 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     // Only duplicable events on the same floor whose tag the RepeatEvents action
                     // contains are repeated. The RepeatEvents action itself is never added to
                     // orderedActions.
-                    foreach (var i in actions.Where(ia => ia.Floor == a.Floor && canBeDuplicated(ia.EventType) && a.ContainsTag(ia.EventTag)))
+                    foreach (var taggedAction in actions.Where(ia => ia.Floor == a.Floor && canBeDuplicated(ia.EventType) && a.ContainsTag(ia.EventTag)))
                     {
                         for (int j = 1; j <= a.Repetitions; j++)
                         {
-                            var newAction = i.Clone();
+                            var newAction = taggedAction.Clone();
                             // Repeat j lands at the event's own angle offset plus Interval*j beats
                             // after the tile start. With a 500 ms beat, Interval 1 and Repetitions
                             // 2, the copies land at +500 and +1000 ms. The tagged originals are
                             // still emitted separately by the else branch.
-                            newAction.StartTime = actionStartTime + (int)Math.Round((tile.BeatLength * i.AngleOffset) / 180 + (a.Interval * tile.BeatLength * j));
+                            newAction.StartTime = actionStartTime + (int)Math.Round((tile.BeatLength * taggedAction.AngleOffset) / 180 + (a.Interval * tile.BeatLength * j));
                             // Index numbers actions in the order they were created, including
                             // repeats.
-                            newAction.Index = i1;
+                            newAction.Index = actionIndex;
                             newAction.Repeated = true;
 
                             orderedActions.Add(newAction);
 
-                            i1++;
+                            actionIndex++;
                         }
                     }
                 }
@@ -218,11 +218,11 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 {
                     var newAction = a.Clone();
                     newAction.StartTime = actionStartTime + (int)Math.Round((tile.BeatLength * a.AngleOffset) / 180);
-                    newAction.Index = i1;
+                    newAction.Index = actionIndex;
 
                     orderedActions.Add(newAction);
 
-                    i1++;
+                    actionIndex++;
                 }
             }
 
@@ -245,7 +245,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             var decorationMovements = new List<AdofaiAction>();
             var flashes = new List<AdofaiAction>();
             var positionTracks = new List<AdofaiAction>();
-            var offsets = new List<AdofaiAction>();
+            var moveTracks = new List<AdofaiAction>();
             var texts = new List<AdofaiAction>();
             var filters = new List<AdofaiAction>();
 
@@ -301,7 +301,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                         break;
 
                     case AdofaiEventType.MoveTrack:
-                        offsets.Add(a);
+                        moveTracks.Add(a);
                         break;
 
                     case AdofaiEventType.SetText:
@@ -324,7 +324,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 }
             }
 
-            var recolourT = new List<RecolourTransform>
+            var pathColour = new List<RecolourTransform>
             {
                 new RecolourTransform
                 {
@@ -347,9 +347,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             {
                 // Each ColorTrack ends the previous colour span one floor before it starts, with a
                 // minimum of 0. The last span runs to the final tile.
-                recolourT.Last().EndTile = Math.Max(c.Floor - 1, 0);
+                pathColour.Last().EndTile = Math.Max(c.Floor - 1, 0);
 
-                recolourT.Add(new RecolourTransform
+                pathColour.Add(new RecolourTransform
                 {
                     StartTile = c.Floor,
                     TileColourInfo = new TileColourInfo
@@ -366,21 +366,21 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 });
             }
 
-            recolourT.Last().EndTile = tiles.Count - 1;
+            pathColour.Last().EndTile = tiles.Count - 1;
 
-            helper.PathColour = recolourT;
+            helper.PathColour = pathColour;
 
             foreach (var a in recolors)
             {
                 // StartTile and EndTile hold [offset, relativity]. Start and end are swapped below
                 // if they resolve in reverse.
-                var sFinal = int.Parse(a.StartTile[0].ToString());
-                var sRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), a.StartTile[1].ToString());
-                var eFinal = int.Parse(a.EndTile[0].ToString());
-                var eRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), a.EndTile[1].ToString());
+                var startOffset = int.Parse(a.StartTile[0].ToString());
+                var startRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), a.StartTile[1].ToString());
+                var endOffset = int.Parse(a.EndTile[0].ToString());
+                var endRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), a.EndTile[1].ToString());
 
-                var newStartTile = getFloorNumber(tiles.Count, sRelativity, a.Floor, sFinal);
-                var newEndTile = getFloorNumber(tiles.Count, eRelativity, a.Floor, eFinal);
+                var newStartTile = getFloorNumber(tiles.Count, startRelativity, a.Floor, startOffset);
+                var newEndTile = getFloorNumber(tiles.Count, endRelativity, a.Floor, endOffset);
 
                 helper.RecolourTransforms.Add(new RecolourTransform
                 {
@@ -539,10 +539,10 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             foreach (var position in positionTracks)
             {
                 var convertedPositions = getArrayFromObject(position.PositionOffset);
-                var pos = position.GetTrackPositionRelativity();
+                var relativeTo = position.GetTrackPositionRelativity();
 
                 // Skips offsets that are relative to this tile and move by zero.
-                if (pos.RelativityTile != TileRelativity.ThisTile || (convertedPositions != null && (convertedPositions[0] != 0 || convertedPositions[1] != 0)))
+                if (relativeTo.RelativityTile != TileRelativity.ThisTile || (convertedPositions != null && (convertedPositions[0] != 0 || convertedPositions[1] != 0)))
                 {
                     trackOffsets.Add(new TrackOffset
                     {
@@ -551,7 +551,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                         Y = getArrayFromObject(position.PositionOffset)?[1] ?? 0,
                         EditorOnly = position.EditorOnly == Toggle.Enabled,
                         JustThisTile = position.JustThisTile == Toggle.Enabled,
-                        RelativeFrom = getFloorNumber(tiles.Count, pos.RelativityTile, position.Floor, pos.StartTile),
+                        RelativeFrom = getFloorNumber(tiles.Count, relativeTo.RelativityTile, position.Floor, relativeTo.Offset),
                     });
                 }
             }
@@ -559,7 +559,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             helper.TrackOffsets = trackOffsets;
 
             // Move Tiles
-            foreach (var m in offsets)
+            foreach (var m in moveTracks)
             {
                 var tile = getTileByFloor(tiles, m.Floor);
 
@@ -570,13 +570,13 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
                 var duration = (int)(m.Duration * tile.BeatLength);
 
-                var sFinal = int.Parse(m.StartTile[0].ToString());
-                var sRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), m.StartTile[1].ToString());
-                var eFinal = int.Parse(m.EndTile[0].ToString());
-                var eRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), m.EndTile[1].ToString());
+                var startOffset = int.Parse(m.StartTile[0].ToString());
+                var startRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), m.StartTile[1].ToString());
+                var endOffset = int.Parse(m.EndTile[0].ToString());
+                var endRelativity = (TileRelativity)Enum.Parse(typeof(TileRelativity), m.EndTile[1].ToString());
 
-                var newStartTile = getFloorNumber(tiles.Count, sRelativity, m.Floor, sFinal);
-                var newEndTile = getFloorNumber(tiles.Count, eRelativity, m.Floor, eFinal);
+                var newStartTile = getFloorNumber(tiles.Count, startRelativity, m.Floor, startOffset);
+                var newEndTile = getFloorNumber(tiles.Count, endRelativity, m.Floor, endOffset);
 
                 var positionOffset = getNullableArrayFromObject(m.PositionOffset);
                 MoveTileTransform moveTileTransform = new MoveTileTransform
@@ -603,9 +603,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 helper.TileTransforms.Add(moveTileTransform);
             }
 
-            var bpmChangeTime = 60000 / file.Settings.BPM;
-            double bpmT = 60000 / file.Settings.BPM;
-            AdofaiAction bpmC = new AdofaiAction
+            var settingsBeatLength = 60000 / file.Settings.BPM;
+            double animationBeatLength = 60000 / file.Settings.BPM;
+            AdofaiAction animationAction = new AdofaiAction
             {
                 TrackAnimation = file.Settings.TrackAnimation,
                 TrackDisappearAnimation = file.Settings.TrackDisappearAnimation,
@@ -622,14 +622,14 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 {
                     // The latest animation event and its beat length carry forward to every later
                     // tile until the next one.
-                    bpmC = anim;
-                    bpmT = t.BeatLength;
+                    animationAction = anim;
+                    animationBeatLength = t.BeatLength;
                 }
 
                 TrackAnimation trackAnimation = new TrackAnimation
                 {
-                    AppearAnimation = bpmC.TrackAnimation,
-                    DisappearAnimation = bpmC.TrackDisappearAnimation,
+                    AppearAnimation = animationAction.TrackAnimation,
+                    DisappearAnimation = animationAction.TrackDisappearAnimation,
                 };
 
                 if (trackAnimation.AppearAnimation != TrackAppearAnimation.None)
@@ -639,20 +639,20 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     // lead. Others animate over half a beat. With a 500 ms beat and BeatsAhead 3,
                     // Drop starts 3000 ms early for 3000 ms, and others start 1500 ms early for
                     // 250 ms.
-                    var beatsAhead = bpmC.BeatsAhead * (isSpecial ? 2 : 1);
+                    var beatsAhead = animationAction.BeatsAhead * (isSpecial ? 2 : 1);
 
-                    trackAnimation.AppearStartTime = (int)(t.StartTime + file.Settings.Offset - (beatsAhead * bpmT));
-                    trackAnimation.AppearDuration = (int)(isSpecial ? bpmT * beatsAhead : bpmT / 2);
+                    trackAnimation.AppearStartTime = (int)(t.StartTime + file.Settings.Offset - (beatsAhead * animationBeatLength));
+                    trackAnimation.AppearDuration = (int)(isSpecial ? animationBeatLength * beatsAhead : animationBeatLength / 2);
                 }
 
                 if (trackAnimation.DisappearAnimation != TrackDisappearAnimation.None)
                 {
                     // Disappearing starts BeatsBehind beats after the next tile's start. The last
                     // tile uses its own start plus 5000 ms.
-                    trackAnimation.DisappearStartTime = (int)(file.Settings.Offset + (bpmC.BeatsBehind * bpmT) + (i < tiles.Count - 1 ? tiles[i + 1].StartTime : t.StartTime + 5000));
+                    trackAnimation.DisappearStartTime = (int)(file.Settings.Offset + (animationAction.BeatsBehind * animationBeatLength) + (i < tiles.Count - 1 ? tiles[i + 1].StartTime : t.StartTime + 5000));
                     // Disappear length is always half a beat at the settings BPM, whatever BPM is
                     // current.
-                    trackAnimation.DisappearDuration = (int)(bpmChangeTime / 2);
+                    trackAnimation.DisappearDuration = (int)(settingsBeatLength / 2);
                 }
 
                 t.TileInfo.Animation = trackAnimation;
@@ -703,7 +703,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             helper.Shakes = screenShakes;
 
             // Backgrounds
-            var imgRes = new Dictionary<string, int[]>();
+            var imageSizeCache = new Dictionary<string, int[]>();
 
             if (backgrounds.FirstOrDefault(c => c.Floor == 0) == null)
             {
@@ -718,7 +718,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     UnscaledSize = file.Settings.UnscaledSize,
                     ImageColor = fromHex(file.Settings.BgImageColor),
                     Color = fromHex(file.Settings.BackgroundColor),
-                    OriginalSize = getImageResolution(imgRes, directoryPath, file.Settings.BgImage),
+                    OriginalSize = getImageResolution(imageSizeCache, directoryPath, file.Settings.BgImage),
                 });
             }
 
@@ -735,7 +735,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     UnscaledSize = a.UnscaledSize,
                     ImageColor = fromHex(a.ImageColor),
                     Color = fromHex(a.Color),
-                    OriginalSize = getImageResolution(imgRes, directoryPath, a.BgImage),
+                    OriginalSize = getImageResolution(imageSizeCache, directoryPath, a.BgImage),
                 });
             }
 
@@ -788,16 +788,16 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     LockRot = a.GetLockRot(),
                     LockScale = a.GetLockScale(),
                     BlendMode = a.BlendMode,
-                    OriginalSize = isText ? new[] { 0, 0 } : getImageResolution(imgRes, directoryPath, imageName),
+                    OriginalSize = isText ? new[] { 0, 0 } : getImageResolution(imageSizeCache, directoryPath, imageName),
                     MaskingType = a.MaskingType ?? 0,
                     UseMaskingDepth = a.UseMaskingDepth == Toggle.Enabled,
                     MaskingBackDepth = a.MaskingBackDepth ?? -1,
                     MaskingFrontDepth = a.MaskingFrontDepth ?? -1,
                 };
 
-                Vector2 s = a.GetScale() ?? new Vector2(100, 100);
-                storyboardSprite.ScaleX = s.X;
-                storyboardSprite.ScaleY = s.Y;
+                Vector2 scale = a.GetScale() ?? new Vector2(100, 100);
+                storyboardSprite.ScaleX = scale.X;
+                storyboardSprite.ScaleY = scale.Y;
 
                 Vector2 tiling = a.GetDecorationTiling();
                 storyboardSprite.TilingX = (int)tiling.X;
@@ -805,64 +805,64 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
                 // An untagged decoration takes only untagged movements. A tagged one takes every
                 // movement sharing at least one tag.
-                foreach (var i in decorationMovements.Where(e => string.IsNullOrEmpty(a.Tag) ? string.IsNullOrEmpty(e.Tag) : e.HasCommonTag(a.Tags)).Select(i2 => i2.Clone()).ToList())
+                foreach (var movement in decorationMovements.Where(e => string.IsNullOrEmpty(a.Tag) ? string.IsNullOrEmpty(e.Tag) : e.HasCommonTag(a.Tags)).Select(i2 => i2.Clone()).ToList())
                 {
-                    var cT = getTileByFloor(tiles, i.Floor);
+                    var movementTile = getTileByFloor(tiles, movement.Floor);
 
-                    if (cT == null)
+                    if (movementTile == null)
                     {
                         continue;
                     }
 
-                    var d = (int)Math.Round(i.Duration * cT.BeatLength);
+                    var duration = (int)Math.Round(movement.Duration * movementTile.BeatLength);
 
-                    var decT = new DecorationTransform
+                    var transform = new DecorationTransform
                     {
-                        Duration = d,
-                        PositionOffset = getNullableArrayFromObject(i.PositionOffset),
-                        PivotOffset = getNullableArrayFromObject(i.PivotOffset),
-                        ParallaxOffset = getNullableArrayFromObject(i.ParallaxOffset),
-                        RotationOffset = i.GetRotationOffset(),
-                        StartTime = i.StartTime,
-                        Easing = i.Ease.toLazerEasing(),
-                        Parallax = getArrayFromObject(i.Parallax),
-                        MaskingType = i.MaskingType,
-                        UseMaskingDepth = i.UseMaskingDepth.HasValue ? i.UseMaskingDepth.Value == Toggle.Enabled : null,
-                        MaskingBackDepth = i.MaskingBackDepth,
-                        MaskingFrontDepth = i.MaskingFrontDepth,
+                        Duration = duration,
+                        PositionOffset = getNullableArrayFromObject(movement.PositionOffset),
+                        PivotOffset = getNullableArrayFromObject(movement.PivotOffset),
+                        ParallaxOffset = getNullableArrayFromObject(movement.ParallaxOffset),
+                        RotationOffset = movement.GetRotationOffset(),
+                        StartTime = movement.StartTime,
+                        Easing = movement.Ease.toLazerEasing(),
+                        Parallax = getArrayFromObject(movement.Parallax),
+                        MaskingType = movement.MaskingType,
+                        UseMaskingDepth = movement.UseMaskingDepth.HasValue ? movement.UseMaskingDepth.Value == Toggle.Enabled : null,
+                        MaskingBackDepth = movement.MaskingBackDepth,
+                        MaskingFrontDepth = movement.MaskingFrontDepth,
                     };
 
-                    Vector2? s2 = i.GetScale();
-                    if (s2 != null)
+                    Vector2? movementScale = movement.GetScale();
+                    if (movementScale != null)
                     {
-                        decT.ScaleX = s2.Value.X;
-                        decT.ScaleY = s2.Value.Y;
+                        transform.ScaleX = movementScale.Value.X;
+                        transform.ScaleY = movementScale.Value.Y;
                     }
 
-                    if (i.Opacity != null)
+                    if (movement.Opacity != null)
                     {
-                        decT.Alpha = i.Opacity / 100;
+                        transform.Alpha = movement.Opacity / 100;
                     }
 
-                    if (i.Depth != null)
+                    if (movement.Depth != null)
                     {
-                        decT.Depth = new int?(i.Depth.Value);
+                        transform.Depth = movement.Depth.Value;
                     }
 
-                    if (!string.IsNullOrEmpty(i.Color))
+                    if (!string.IsNullOrEmpty(movement.Color))
                     {
-                        decT.Color = fromHex(i.Color);
+                        transform.Color = fromHex(movement.Color);
                     }
 
                     // A null image leaves the image unchanged. An empty string sets an empty image
                     // with size 0,0.
-                    if (i.DecorationImage != null)
+                    if (movement.DecorationImage != null)
                     {
-                        decT.Image = i.DecorationImage;
-                        decT.ImageSize = string.IsNullOrEmpty(i.DecorationImage) ? new[] { 0, 0 } : getImageResolution(imgRes, directoryPath, i.DecorationImage);
+                        transform.Image = movement.DecorationImage;
+                        transform.ImageSize = string.IsNullOrEmpty(movement.DecorationImage) ? new[] { 0, 0 } : getImageResolution(imageSizeCache, directoryPath, movement.DecorationImage);
                     }
 
-                    storyboardSprite.Transforms.Add(decT);
+                    storyboardSprite.Transforms.Add(transform);
                 }
 
                 sprites.Add(storyboardSprite);
@@ -871,9 +871,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             foreach (var m in texts)
             {
                 // A SetText event changes every text sprite whose tag it contains.
-                foreach (var s2 in sprites.Where(s => s.IsText && m.ContainsTag(s.Tag)))
+                foreach (var sprite in sprites.Where(s => s.IsText && m.ContainsTag(s.Tag)))
                 {
-                    s2.TextTransforms.Add(new ChangeTextTransform
+                    sprite.TextTransforms.Add(new ChangeTextTransform
                     {
                         NewText = cleanString(m.DecText),
                         StartTime = m.StartTime,
@@ -917,15 +917,15 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             // Effects
 
             var effectsDataSet = new EffectsDataSet();
-            var canSetX = true;
+            var lastScrollStill = true;
 
-            var lastX = 0f;
-            var lastY = 0f;
+            var lastSpeedX = 0f;
+            var lastSpeedY = 0f;
 
-            var fracLastX = 0f;
-            var fracLastY = 0f;
+            var lastStartX = 0f;
+            var lastStartY = 0f;
 
-            int fracLastT = 0;
+            int lastScrollTime = 0;
 
             foreach (var f in filters)
             {
@@ -968,11 +968,11 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                         // (elapsed seconds * previous speed / 100 - previous offset), inverted.
                         // With speed 50 and 1000 ms elapsed from offset 0, this gives 1 - 0.5 =
                         // 0.5.
-                        if (!canSetX)
+                        if (!lastScrollStill)
                         {
-                            float beatOffset = (f.StartTime - fracLastT) / 1000f;
-                            float localX = MathExtensions.Fract((-fracLastX) + (beatOffset * lastX) / 100);
-                            float localY = MathExtensions.Fract((-fracLastY) + (beatOffset * lastY) / 100);
+                            float elapsedSeconds = (f.StartTime - lastScrollTime) / 1000f;
+                            float localX = MathExtensions.Fract((-lastStartX) + (elapsedSeconds * lastSpeedX) / 100);
+                            float localY = MathExtensions.Fract((-lastStartY) + (elapsedSeconds * lastSpeedY) / 100);
 
                             localOffset = new Vector2(1f - localX, 1f - localY);
                         }
@@ -980,12 +980,12 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                         effectsDataSet.AddScroll(f.StartTime, x, y, localOffset.X, localOffset.Y);
                         // A stationary scroll resets continuity, so the next one starts at offset
                         // zero.
-                        canSetX = !hasSpeed;
-                        fracLastT = f.StartTime;
-                        lastX = x;
-                        lastY = y;
-                        fracLastX = localOffset.X;
-                        fracLastY = localOffset.Y;
+                        lastScrollStill = !hasSpeed;
+                        lastScrollTime = f.StartTime;
+                        lastSpeedX = x;
+                        lastSpeedY = y;
+                        lastStartX = localOffset.X;
+                        lastStartY = localOffset.Y;
                         break;
                     }
                 }
@@ -1035,8 +1035,8 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             else
             {
                 // Falls back to the first file in the folder whose path contains ".mp3" or ".ogg".
-                var di = Directory.GetFiles(originalPath);
-                var fileLocation = di.FirstOrDefault(f => f.Contains(".mp3") || f.Contains(".ogg"));
+                var files = Directory.GetFiles(originalPath);
+                var fileLocation = files.FirstOrDefault(f => f.Contains(".mp3") || f.Contains(".ogg"));
 
                 if (!string.IsNullOrEmpty(fileLocation))
                 {
@@ -1090,10 +1090,10 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
                 streamWriter.WriteLine("AudioLeadIn: 0");
 
-                int startTime = file.Settings.PreviewSongStart;
+                int previewTime = file.Settings.PreviewSongStart;
                 // A PreviewSongStart of 0 means unset, so the (adjusted) offset is used as the
                 // preview point.
-                streamWriter.WriteLine($"PreviewTime: {(startTime == 0 ? file.Settings.Offset : startTime)}");
+                streamWriter.WriteLine($"PreviewTime: {(previewTime == 0 ? file.Settings.Offset : previewTime)}");
 
                 streamWriter.WriteLine("Countdown: 0");
 
@@ -1283,34 +1283,34 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 {
                     sprites.Add(d.Name);
 
-                    foreach (var d2 in d.Transforms)
+                    foreach (var transform in d.Transforms)
                     {
-                        if (!string.IsNullOrEmpty(d2.Image))
+                        if (!string.IsNullOrEmpty(transform.Image))
                         {
-                            sprites.Add(d2.Image);
+                            sprites.Add(transform.Image);
                         }
                     }
                 }
             }
 
-            var bgs = new HashSet<string>(sprites);
+            var uniqueSprites = new HashSet<string>(sprites);
 
-            foreach (var b in bgs)
+            foreach (var sprite in uniqueSprites)
             {
-                if (string.IsNullOrEmpty(b))
+                if (string.IsNullOrEmpty(sprite))
                 {
                     continue;
                 }
 
-                var bgPath = originalPath + "/" + b;
+                var spritePath = originalPath + "/" + sprite;
 
-                if (!isWithinFolder(originalPath, b) || !isWithinFolder(outputDir, b) || !File.Exists(bgPath))
+                if (!isWithinFolder(originalPath, sprite) || !isWithinFolder(outputDir, sprite) || !File.Exists(spritePath))
                 {
-                    yield return b;
+                    yield return sprite;
                 }
-                else if (!File.Exists(outputDir + "/" + b))
+                else if (!File.Exists(outputDir + "/" + sprite))
                 {
-                    File.Copy(bgPath, outputDir + "/" + b);
+                    File.Copy(spritePath, outputDir + "/" + sprite);
                 }
             }
         }
@@ -1328,18 +1328,18 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 return (string.Empty, getVideoErrorString(AdofaiFileError.None, file.Name));
             }
 
-            var bgPath = originalPath + "/" + videoName;
+            var videoPath = originalPath + "/" + videoName;
 
-            if (isWithinFolder(originalPath, videoName) && isWithinFolder(outputDir, videoName) && File.Exists(bgPath))
+            if (isWithinFolder(originalPath, videoName) && isWithinFolder(outputDir, videoName) && File.Exists(videoPath))
             {
                 if (!File.Exists(outputDir + "/" + videoName))
-                    File.Copy(bgPath, outputDir + "/" + videoName);
+                    File.Copy(videoPath, outputDir + "/" + videoName);
 
                 return (videoName, getVideoErrorString(AdofaiFileError.None, file.Name));
             }
 
-            var di = Directory.GetFiles(originalPath);
-            var fileLocation = di.FirstOrDefault(f => f.Contains(".mp4"));
+            var files = Directory.GetFiles(originalPath);
+            var fileLocation = files.FirstOrDefault(f => f.Contains(".mp4"));
 
             if (fileLocation != null)
             {
@@ -1348,12 +1348,12 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
             if (!string.IsNullOrEmpty(videoName))
             {
-                bgPath = originalPath + "/" + videoName;
+                videoPath = originalPath + "/" + videoName;
 
-                if (isWithinFolder(originalPath, videoName) && isWithinFolder(outputDir, videoName) && File.Exists(bgPath))
+                if (isWithinFolder(originalPath, videoName) && isWithinFolder(outputDir, videoName) && File.Exists(videoPath))
                 {
                     if (!File.Exists(outputDir + "/" + videoName))
-                        File.Copy(bgPath, outputDir + "/" + videoName);
+                        File.Copy(videoPath, outputDir + "/" + videoName);
 
                     return (videoName, getVideoErrorString(AdofaiFileError.MissingFileHasAlternative, file.Name));
                 }
@@ -1378,9 +1378,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
         private static AdofaiFile parse(string path, List<int> linesToSkip = null, string data = null)
         {
             int skippedLines = 0;
-            bool skipped = string.IsNullOrEmpty(data);
+            bool readFromFile = string.IsNullOrEmpty(data);
 
-            if (skipped)
+            if (readFromFile)
             {
                 string readLine;
                 int line = 0;
@@ -1458,7 +1458,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     {
                         // The decorations comma patch applies only when the text came from the
                         // file. A second failure on patched data is thrown, not retried.
-                        if (skipped)
+                        if (readFromFile)
                         {
                             data = data.Replace("\"decorations\":", ",\"decorations\":");
                             result = parse(path, data: data);
@@ -1518,7 +1518,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             return tiles;
         }
 
-        private static List<LegacyTile> getTilesFromAray(float[] data)
+        private static List<LegacyTile> getTilesFromArray(float[] data)
         {
             if (data == null || data.Length == 0)
             {
@@ -1651,22 +1651,22 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             int i = 0;
             while (i < tiles.Count)
             {
-                bool isMod = false;
+                bool twirl = false;
 
-                int index = file.Actions.Where(a => a.EventType == AdofaiEventType.Twirl && a.Floor == tiles[i].Floor).Count();
+                int twirlCount = file.Actions.Where(a => a.EventType == AdofaiEventType.Twirl && a.Floor == tiles[i].Floor).Count();
 
-                if (index == 1)
+                if (twirlCount == 1)
                 {
-                    isMod = true;
+                    twirl = true;
                 }
-                else if (index > 1)
+                else if (twirlCount > 1)
                 {
                     // An odd number of Twirl events on a floor flips direction and an even number
-                    // cancels out. The index == 1 branch is the same rule.
-                    isMod = index % 2 == 1;
+                    // cancels out. The twirlCount == 1 branch is the same rule.
+                    twirl = twirlCount % 2 == 1;
                 }
 
-                tiles[i].Twirl = isMod;
+                tiles[i].Twirl = twirl;
                 i++;
             }
 
@@ -1681,12 +1681,12 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     isClockwise = !isClockwise;
                 }
 
-                if (t is LegacyBasicTile t2)
+                if (t is LegacyBasicTile basicTile)
                 {
-                    var aOffset = calculateOffset(isClockwise, new Vector2(t2.AngleIn, t2.AngleOut));
+                    var aOffset = calculateOffset(isClockwise, new Vector2(basicTile.AngleIn, basicTile.AngleOut));
 
-                    t2.AngleOffset = aOffset;
-                    t2.TileInfo.AngleOffset = aOffset;
+                    basicTile.AngleOffset = aOffset;
+                    basicTile.TileInfo.AngleOffset = aOffset;
                 }
 
                 t.Clockwise = isClockwise;
@@ -1724,7 +1724,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             {
                 LegacyTile tile = tiles[i];
 
-                if (tile is LegacyBasicTile t2)
+                if (tile is LegacyBasicTile basicTile)
                 {
                     var pause = file.Actions.FirstOrDefault(a => a.EventType == AdofaiEventType.Pause && a.Floor == tile.Floor);
 
@@ -1736,12 +1736,12 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
                         // On a full 360° tile, a pause longer than one beat is shortened by one
                         // beat. Exactly 6 is restored afterwards, so 3 becomes 2 while 6 stays 6.
-                        if (pauseDuration > 1 && Precision.AlmostEquals((float)t2.AngleOffset, 360f))
+                        if (pauseDuration > 1 && Precision.AlmostEquals(basicTile.AngleOffset, 360f))
                         {
                             pauseDuration--;
                         }
 
-                        if (Precision.AlmostEquals(pause.Duration, 6, 0.0000001) && Precision.AlmostEquals((float)t2.AngleOffset, 360f))
+                        if (Precision.AlmostEquals(pause.Duration, 6, 0.0000001) && Precision.AlmostEquals(basicTile.AngleOffset, 360f))
                         {
                             pauseDuration++;
                         }
@@ -1780,11 +1780,11 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                 LegacyTile tile = tiles[i];
                 tile.StartTime = time;
 
-                if (tile is LegacyBasicTile t2)
+                if (tile is LegacyBasicTile basicTile)
                 {
                     // Only basic tiles advance time by their turn. Midspin tiles add only hold or
                     // pause time.
-                    time += t2.AngleOffset / 180 * tile.BeatLength;
+                    time += basicTile.AngleOffset / 180 * tile.BeatLength;
                 }
 
                 // Account for holds
@@ -1943,20 +1943,20 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
         private static int getFloorNumber(int tileCount, TileRelativity relativity, int eventFloor, int offset)
         {
-            int finalOffset;
+            int floor;
 
             switch (relativity)
             {
                 case TileRelativity.Start:
-                    finalOffset = offset;
+                    floor = offset;
                     break;
 
                 case TileRelativity.ThisTile:
-                    finalOffset = eventFloor + offset;
+                    floor = eventFloor + offset;
                     break;
 
                 case TileRelativity.End:
-                    finalOffset = tileCount - 1 + offset;
+                    floor = tileCount - 1 + offset;
                     break;
 
                 default:
@@ -1965,7 +1965,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
             // Clamped into [0, tileCount - 1]. With 100 tiles, End with -2 gives 97 and Start with
             // 150 gives 99.
-            return Math.Clamp(finalOffset, 0, tileCount - 1);
+            return Math.Clamp(floor, 0, tileCount - 1);
         }
 
         private static LegacyTile getTileByFloor(this List<LegacyTile> tiles, int floor)
@@ -2097,11 +2097,11 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             }
             catch
             {
-                string regex = Regex.Replace(obj.ToString(), @"\t|\n|\r", "");
+                string text = Regex.Replace(obj.ToString(), @"\t|\n|\r", "");
 
-                int index = regex.IndexOf(',');
-                string s1 = regex.Substring(3, index - 3);
-                string s2 = regex.Substring(index + 3, regex.Length - 4 - index);
+                int index = text.IndexOf(',');
+                string s1 = text.Substring(3, index - 3);
+                string s2 = text.Substring(index + 3, text.Length - 4 - index);
 
                 return new[] { s1 == "null" ? null : (float?)float.Parse(s1, CultureInfo.InvariantCulture), s2 == "null" ? null : (float?)float.Parse(s2, CultureInfo.InvariantCulture) };
             }
