@@ -272,8 +272,8 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main
                         if (set.HasWarnings)
                         {
                             console.WriteLine(set.FolderName, Color4.Cyan);
-                            foreach (var error in set.Warnings)
-                                console.WriteLine(error);
+                            foreach (var warning in set.Warnings)
+                                console.WriteLine(warning);
                         }
                     }
                 }
