@@ -133,7 +133,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
                 AdofaiMapSet set = sets[i];
                 string folderName = new DirectoryInfo(sets[i].DirectoryPath).Name;
 
-                SetConversionResult cr = new SetConversionResult()
+                SetConversionResult setResult = new SetConversionResult()
                 {
                     FolderName = folderName
                 };
@@ -189,7 +189,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
                     }
                     catch (Exception ex)
                     {
-                        cr.Errors.Add(mapName + ": " + ex.Message);
+                        setResult.Errors.Add(mapName + ": " + ex.Message);
                     }
                 }
 
@@ -197,7 +197,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
                 // folder or archive.
                 if (!beatmaps.Any())
                 {
-                    Result.Sets.Add(cr);
+                    Result.Sets.Add(setResult);
                     continue;
                 }
 
@@ -226,11 +226,11 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
 
                     (string audioFileName, string warning) = YosoConversionExtensions.CreateSongFile(adofai, set.DirectoryPath, tempOutput);
                     if (!string.IsNullOrEmpty(warning))
-                        cr.Warnings.Add(warning);
+                        setResult.Warnings.Add(warning);
 
                     (string videoFileName, string videoWarning) = YosoConversionExtensions.CopyVideo(adofai, set.DirectoryPath, tempOutput);
                     if (!string.IsNullOrEmpty(videoWarning))
-                        cr.Warnings.Add(videoWarning);
+                        setResult.Warnings.Add(videoWarning);
 
                     YosoConversionExtensions.CreateHelperFile(legacy, adofai, videoFileName, tempOutput);
                     // A video counts as present only when CopyVideo returned a non-empty file
@@ -270,7 +270,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
                     // at least two characters.
                     text = text[..^2];
 
-                    cr.Warnings.Add("Missing images: " + text + ".");
+                    setResult.Warnings.Add("Missing images: " + text + ".");
                 }
 
                 if (token.IsCancellationRequested)
@@ -286,7 +286,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
 
                 // A set is added only after its archive exists. A set cancelled midway is left out
                 // of the result.
-                Result.Sets.Add(cr);
+                Result.Sets.Add(setResult);
             }
         }
 
