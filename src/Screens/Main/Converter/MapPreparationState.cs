@@ -65,10 +65,10 @@ public partial class MapPreparationState : DrawableProgressableConverterState<Li
             {
                 // Tags of existing sets for this ruleset are matched against "hash, version"
                 // entries to find files that were already converted.
-                var ids = new List<string>();
+                var tags = new List<string>();
                 foreach (var beatmapSetInfo in beatmaps!.GetAllUsableBeatmapSets().Where(b => b.Beatmaps.FirstOrDefault()?.Ruleset.OnlineID == YosoRuleset.ID))
                 {
-                    ids.AddRange(beatmapSetInfo.Beatmaps.Select(m => m.Metadata.Tags));
+                    tags.AddRange(beatmapSetInfo.Beatmaps.Select(m => m.Metadata.Tags));
                 }
 
                 for (int i = 0; i < directories.Count; i++)
@@ -98,11 +98,11 @@ public partial class MapPreparationState : DrawableProgressableConverterState<Li
                         {
                             string hash = createHashFromFile(adofaiFile);
                             
-                            if (alreadyConverted(ids, hash) == false)
+                            if (alreadyConverted(tags, hash) == false)
                             {
                                 // Recording the hash right away means identical copies found later
                                 // in this run are skipped as well.
-                                ids.Add($"{hash}, {YosoRuleset.SUPPORTED_CONVERTER_VERSION}");
+                                tags.Add($"{hash}, {YosoRuleset.SUPPORTED_CONVERTER_VERSION}");
                                 convertableFiles.Add(adofaiFile);
                             }
                         }
@@ -204,11 +204,11 @@ public partial class MapPreparationState : DrawableProgressableConverterState<Li
     /// A tag counts only if it holds both the hash and the current converter version, so files
     /// converted by other versions are picked up again.
     /// </summary>
-    private static bool alreadyConverted(List<string> allHashes, string hash)
+    private static bool alreadyConverted(List<string> tags, string hash)
     {
-        foreach (var existingHash in allHashes)
+        foreach (var tag in tags)
         {
-            if (existingHash.Contains(hash) && existingHash.Contains(YosoRuleset.SUPPORTED_CONVERTER_VERSION))
+            if (tag.Contains(hash) && tag.Contains(YosoRuleset.SUPPORTED_CONVERTER_VERSION))
                 return true;
         }
 
