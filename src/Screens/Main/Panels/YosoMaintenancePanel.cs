@@ -107,9 +107,9 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Panels
         {
             var setsToDelete = new List<BeatmapSetInfo>();
 
-            foreach (var s in beatmaps.GetAllUsableBeatmapSets())
+            foreach (var set in beatmaps.GetAllUsableBeatmapSets())
             {
-                var beatmap = s.Beatmaps.FirstOrDefault();
+                var beatmap = set.Beatmaps.FirstOrDefault();
 
                 if (beatmap == null)
                     continue;
@@ -119,7 +119,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Panels
                     // With unsupportedOnly, a set is kept only if its tags contain the supported
                     // converter version. This is a substring match on the tag string.
                     if (!unsupportedOnly || !beatmap.Metadata.Tags.Contains(YosoRuleset.SUPPORTED_CONVERTER_VERSION))
-                        setsToDelete.Add(s);
+                        setsToDelete.Add(set);
                 }
                 else
                 {
@@ -127,7 +127,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Panels
                     // contains "Adofai Converted". They are deleted in both modes, including when
                     // unsupportedOnly is true.
                     if (!string.IsNullOrEmpty(beatmap.DifficultyName) && beatmap.DifficultyName.Contains("Adofai Converted"))
-                        setsToDelete.Add(s);
+                        setsToDelete.Add(set);
                 }
             }
 
