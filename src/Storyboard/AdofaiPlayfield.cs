@@ -161,9 +161,9 @@ namespace osu.Game.Rulesets.Yoso.Storyboard
 
             // When no filters are compiled, the container is a plain masked Container. In that
             // case nothing is wired here and AddEffects adds nothing.
-            if (PostProcessingContainer is PostProcessingContainer tets)
+            if (PostProcessingContainer is PostProcessingContainer ppc)
             {
-                tets.Action = t =>
+                ppc.Action = t =>
                 {
                     // Schedule moves the texture assignment onto this drawable's update thread.
                     Schedule(() =>
