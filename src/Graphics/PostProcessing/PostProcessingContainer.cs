@@ -595,8 +595,8 @@ namespace osu.Game.Rulesets.Yoso.Graphics.PostProcessing
 
             // Only filters named in filtersToCompile are flagged here. load() fetches shaders and
             // textures for flagged filters only.
-            foreach (var i in Shaders)
-                i.Compile = filtersToCompile.Contains(i.Filter);
+            foreach (var shader in Shaders)
+                shader.Compile = filtersToCompile.Contains(shader.Filter);
         }
 
         #endregion
@@ -609,15 +609,15 @@ namespace osu.Game.Rulesets.Yoso.Graphics.PostProcessing
             // default osu! shader for the framebuffers
             TextureShader = shaders.Load("Texture2D", "Texture");
 
-            foreach (var i in Shaders)
-                if (i.Compile)
+            foreach (var shader in Shaders)
+                if (shader.Compile)
                 {
                     // The shader name is the lowercased filter name plus "_yoso", so Bloom loads
                     // "bloom_yoso". Texture paths keep the enum's casing and index, as in
                     // "shaders/Bloom-0".
-                    i.Shader = shaders.Load("PostProcessing", i.Filter.ToString().ToLowerInvariant() + "_yoso");
-                    for (int t = 0; t < i.TextureCount; ++t)
-                        i.Textures[t] = textures.Get($"shaders/{i.Filter}-{t}");
+                    shader.Shader = shaders.Load("PostProcessing", shader.Filter.ToString().ToLowerInvariant() + "_yoso");
+                    for (int t = 0; t < shader.TextureCount; ++t)
+                        shader.Textures[t] = textures.Get($"shaders/{shader.Filter}-{t}");
                 }
         }
 
@@ -639,8 +639,8 @@ namespace osu.Game.Rulesets.Yoso.Graphics.PostProcessing
         private void updateEmptyShader()
         {
             var enableEmpty = false;
-            foreach (var i in Shaders)
-                if (i.Filter is not AdofaiFilter.Empty && i.ShouldBeDrawn)
+            foreach (var shader in Shaders)
+                if (shader.Filter is not AdofaiFilter.Empty && shader.ShouldBeDrawn)
                 {
                     enableEmpty = true;
                     break;
@@ -795,8 +795,8 @@ namespace osu.Game.Rulesets.Yoso.Graphics.PostProcessing
             {
                 // Only shaders whose ShouldBeDrawn is true take part. Each one drawn swaps which
                 // effect buffer counts as current.
-                foreach (var b in shaders)
-                    if (b.ShouldBeDrawn)
+                foreach (var shader in shaders)
+                    if (shader.ShouldBeDrawn)
                     {
                         // The batch is created on first use from the renderer, sized for a single
                         // quad, because each pass draws exactly one.
@@ -815,15 +815,15 @@ namespace osu.Game.Rulesets.Yoso.Graphics.PostProcessing
                             // Each shader picks its time base. Relative shaders get the wrapped
                             // 0–100 s value and the rest get raw milliseconds. Uniforms must be
                             // applied while the target is bound and before the shader is bound.
-                            b.ApplyUniforms(renderer, target.Size, b.TimeFormat == ShaderTimeFormat.Relative ? relativeTime : absoluteTime);
-                            b.Shader.Bind();
+                            shader.ApplyUniforms(renderer, target.Size, shader.TimeFormat == ShaderTimeFormat.Relative ? relativeTime : absoluteTime);
+                            shader.Shader.Bind();
 
                             // The source is drawn over its full texture size from the origin, not
                             // DrawRectangle, so the pass covers the whole buffer. addVertexAction
                             // turns each vertex into a PostProcessingVertex that carries
                             // TextureRect.
                             renderer.DrawFrameBuffer(current, new RectangleF(Vector2.Zero, current.Texture.Size), Color4.White, addVertexAction);
-                            b.Shader.Unbind();
+                            shader.Shader.Unbind();
                         }
                     }
             }
