@@ -638,21 +638,21 @@ namespace osu.Game.Rulesets.Yoso.Graphics.PostProcessing
         /// </summary>
         private void updateEmptyShader()
         {
-            var enableEmpty = false;
+            var anyFilterDrawn = false;
             foreach (var shader in Shaders)
                 if (shader.Filter is not AdofaiFilter.Empty && shader.ShouldBeDrawn)
                 {
-                    enableEmpty = true;
+                    anyFilterDrawn = true;
                     break;
                 }
 
-            // enableEmpty ends up true when any filter other than Empty will draw this frame. The
+            // anyFilterDrawn ends up true when any filter other than Empty will draw this frame. The
             // chain runs if that is true or if Hall of Mirrors is on.
-            applyPostProcessing = HallOfMirrors || enableEmpty;
+            applyPostProcessing = HallOfMirrors || anyFilterDrawn;
             // The Empty pass is switched on only when Hall of Mirrors is on and nothing else
             // draws. This still gives one trip through the effect buffers. When any real filter
             // draws, Empty stays off so it adds no extra pass.
-            empty.Enabled = HallOfMirrors && !enableEmpty;
+            empty.Enabled = HallOfMirrors && !anyFilterDrawn;
         }
 
         /// <summary>
