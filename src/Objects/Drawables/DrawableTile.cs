@@ -75,7 +75,7 @@ public abstract partial class DrawableTile<T> : DrawableTile
         AnimatedContent.Rotation = 0;
         AnimatedContent.Alpha = 1;
 
-        TileIcon.UpdateState(hitobject?.IsLast.Value == true, hitobject?.Reverse == true, hitobject?.UseOutlines == true, hitobject?.Clockwise != false, GetSwirlOffset(hitobject!), hitobject?.Angles.Value.Item1 ?? 0, GetSwirlRotation(hitobject!), (SpeedState)(hitobject?.SpeedChangeState.Value ?? 0), hitobject?.Hold == true, hitobject?.HoldEnd == true);
+        TileIcon.UpdateState(hitobject?.IsLast.Value == true, hitobject?.Reverse == true, hitobject?.UseOutlines == true, hitobject?.Clockwise != false, GetSwirlOffset(hitobject!), hitobject?.Angles.Value.Item1 ?? 0, GetSwirlRotation(hitobject!), hitobject?.SpeedChangeState.Value ?? 0, hitobject?.Hold == true, hitobject?.HoldEnd == true);
 
         Position = hitobject?.Position ?? Vector2.Zero;
 
