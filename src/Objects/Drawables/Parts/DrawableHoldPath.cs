@@ -104,8 +104,8 @@ public abstract partial class DrawableHoldPath : CompositeDrawable
 
         for (int i = 1; i <= total; i++)
         {
-            var pos = i / (float)total;
-            var normal = Vector2.Lerp(Vector2.Zero, lastEndPosition - lastStartPosition + Vector2.Zero.Rotate(60, end.Angles.Value.Item1 + 180), pos);
+            var progress = i / (float)total;
+            var pivot = Vector2.Lerp(Vector2.Zero, lastEndPosition - lastStartPosition + Vector2.Zero.Rotate(60, end.Angles.Value.Item1 + 180), progress);
 
             var startAngle = start.Angles.Value.Item1 - 180;
             // The sweep covers the angle offset plus a full turn per loop, negated when
@@ -114,9 +114,9 @@ public abstract partial class DrawableHoldPath : CompositeDrawable
             var endAngle = startAngle + (
                 ((start is BasicTile b ? b.AngleOffset : 0) + start.HoldLoops * 360) * (start.Clockwise ? 1 : -1)
             );
-            var angleOffset = Interpolation.ValueAt(pos, startAngle, endAngle, 0, 1);
+            var angle = Interpolation.ValueAt(progress, startAngle, endAngle, 0, 1);
 
-            yield return new HoldVertex { Position = normal.Rotate(60, angleOffset) - Vector2.Zero.Rotate(60, start.Angles.Value.Item1 + 180), Progress = pos };
+            yield return new HoldVertex { Position = pivot.Rotate(60, angle) - Vector2.Zero.Rotate(60, start.Angles.Value.Item1 + 180), Progress = progress };
         }
     }
 
