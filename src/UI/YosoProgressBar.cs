@@ -20,7 +20,7 @@ namespace osu.Game.Rulesets.Yoso.UI
         private readonly Bindable<ProgressBarState> state;
 
         private readonly CircularContainer progressBox;
-        private readonly Box bg;
+        private readonly Box fill;
 
         [Resolved(canBeNull: true)]
         private OverlayColourProvider? colourProvider { get; set; }
@@ -77,7 +77,7 @@ namespace osu.Game.Rulesets.Yoso.UI
 
                     Width = 0,
 
-                    Child = bg = new Box
+                    Child = fill = new Box
                     {
                         RelativeSizeAxes = Axes.Both
                     }
@@ -99,7 +99,7 @@ namespace osu.Game.Rulesets.Yoso.UI
             // Also runs immediately, so the fill gets its colour on load.
             state.BindValueChanged(s =>
             {
-                bg.FadeColour(getStateColor(s.NewValue), 250, Easing.OutQuint);
+                fill.FadeColour(getStateColor(s.NewValue), 250, Easing.OutQuint);
             }, true);
         }
 
