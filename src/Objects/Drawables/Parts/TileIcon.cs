@@ -41,8 +41,8 @@ public partial class TileIcon : FastSprite
 
     private void updateTexture()
     {
-        var tuple = IconTexture.Value;
-        if (tuple.Texture == TileIconTexture.None)
+        var icon = IconTexture.Value;
+        if (icon.Texture == TileIconTexture.None)
         {
             Texture = null;
             return;
@@ -50,9 +50,9 @@ public partial class TileIcon : FastSprite
 
         // The texture name is the enum name, with "Outline" added for outlined icons, e.g.
         // "HoldOutline". End has no outline variant.
-        string name = tuple.Texture.ToString();
+        string name = icon.Texture.ToString();
 
-        if (tuple.IsOutline && tuple.Texture != TileIconTexture.End)
+        if (icon.IsOutline && icon.Texture != TileIconTexture.End)
             name += "Outline";
 
         // A skin texture takes priority; the built-in texture store is the fallback.
