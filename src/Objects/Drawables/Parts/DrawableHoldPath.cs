@@ -5,6 +5,7 @@ using osu.Framework.Graphics;
 using osu.Framework.Graphics.Containers;
 using osu.Framework.Utils;
 using osu.Game.Rulesets.Yoso.Extensions;
+using osu.Game.Rulesets.Yoso.UI;
 using osuTK;
 
 public abstract partial class DrawableHoldPath : CompositeDrawable
@@ -105,7 +106,7 @@ public abstract partial class DrawableHoldPath : CompositeDrawable
         for (int i = 1; i <= total; i++)
         {
             var progress = i / (float)total;
-            var pivot = Vector2.Lerp(Vector2.Zero, lastEndPosition - lastStartPosition + Vector2.Zero.Rotate(60, end.Angles.Value.Item1 + 180), progress);
+            var pivot = Vector2.Lerp(Vector2.Zero, lastEndPosition - lastStartPosition + Vector2.Zero.Rotate(Planet.TILE_DISTANCE, end.Angles.Value.Item1 + 180), progress);
 
             var startAngle = start.Angles.Value.Item1 - 180;
             // The sweep covers the angle offset plus a full turn per loop, negated when
@@ -116,7 +117,7 @@ public abstract partial class DrawableHoldPath : CompositeDrawable
             );
             var angle = Interpolation.ValueAt(progress, startAngle, endAngle, 0, 1);
 
-            yield return new HoldVertex { Position = pivot.Rotate(60, angle) - Vector2.Zero.Rotate(60, start.Angles.Value.Item1 + 180), Progress = progress };
+            yield return new HoldVertex { Position = pivot.Rotate(Planet.TILE_DISTANCE, angle) - Vector2.Zero.Rotate(Planet.TILE_DISTANCE, start.Angles.Value.Item1 + 180), Progress = progress };
         }
     }
 

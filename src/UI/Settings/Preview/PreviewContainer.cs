@@ -83,7 +83,7 @@ namespace osu.Game.Rulesets.Yoso.UI.Settings.Preview
             // matches one tile of scrolling.
             walker.MoveToX(0)
                   .Then()
-                  .MoveToX(-60, step_duration)
+                  .MoveToX(-Planet.TILE_DISTANCE, step_duration)
                   .Loop();
         }
 

@@ -33,7 +33,7 @@ namespace osu.Game.Rulesets.Yoso.UI.Settings.Preview
             {
                 // Tiles are 60 apart and centred on i = 4. For example, i = 0 gives -240 and i = 8
                 // gives 240.
-                float x = i == 4 ? 0 : i < 4 ? -60 * (4 - i) : 60 * (i - 4);
+                float x = i == 4 ? 0 : i < 4 ? -Planet.TILE_DISTANCE * (4 - i) : Planet.TILE_DISTANCE * (i - 4);
                 // Texture values skip 1: i = 0 maps to 0, i = 1 to 2, and i = 8 to 9.
                 AddInternal(new PreviewTile(x, (TileIconTexture)(i > 0 ? i + 1 : i)));
             }
@@ -50,11 +50,11 @@ namespace osu.Game.Rulesets.Yoso.UI.Settings.Preview
             foreach (PreviewTile child in InternalChildren)
             {
                 // Scrolls left one tile per step, which is 60 / 750 = 0.08 units per ms.
-                double x = child.InitialX - 60f / stepDuration * elapsed;
+                double x = child.InitialX - Planet.TILE_DISTANCE / stepDuration * elapsed;
 
                 // Past the left edge minus one tile (-240 for width 360), a tile jumps right by
                 // 540, which is 9 tiles × 60. For example, -241 becomes 299.
-                while (x < -width / 2 - 60)
+                while (x < -width / 2 - Planet.TILE_DISTANCE)
                 {
                     x += 540;
                 }
