@@ -33,8 +33,8 @@ namespace osu.Game.Rulesets.Yoso.Edit.Blueprints
         {
             base.UpdatePosition(result);
             var lastPathPart = getLastPathPart(HitObject.StartTime);
-            var playfield = ((YosoPlayfield)result.Playfield).MovingContent;
-            var scale = playfield.Parent.Scale;
+            var movingContent = ((YosoPlayfield)result.Playfield).MovingContent;
+            var scale = movingContent.Parent.Scale;
 
             var angleOffset = calculatedAngleOffset(HitObject.StartTime);
             // Direction carries over from the previous segment and is flipped when that segment is
@@ -48,7 +48,7 @@ namespace osu.Game.Rulesets.Yoso.Edit.Blueprints
 
             // Offsets are summed in playfield space and then scaled, matching the selection
             // blueprint's placement.
-            piece.Position = (position + playfield.Position + PathPartSelectionBlueprint.GetRotatedOffset(angleOffsetPosition)) * scale;
+            piece.Position = (position + movingContent.Position + PathPartSelectionBlueprint.GetRotatedOffset(angleOffsetPosition)) * scale;
             piece.Scale = scale;
             piece.Rotation = ((lastPathPart?.Rotation ?? 0) + (angleOffset * (clockWise ? 1 : -1)) - 180).GetSafeAngle();
         }
