@@ -29,8 +29,7 @@ namespace osu.Game.Rulesets.Yoso.Edit.UI
             AutoSizeAxes = Axes.Both;
             Origin = Anchor.Centre;
             Anchor = Anchor.Centre;
-            // Kept in a local so the readonly field can be set once the capsule is built.
-            var content = new CircularContainer
+            InternalChild = content = new CircularContainer
             {
                 Size = new Vector2(100, 20),
                 Anchor = Anchor.Centre,
@@ -43,8 +42,6 @@ namespace osu.Game.Rulesets.Yoso.Edit.UI
                     Alpha = .7f,
                 }
             };
-
-            InternalChild = this.content = content;
         }
         /// <summary>
         /// Colours are set here because the theme colours are only available after dependencies
