@@ -1982,9 +1982,9 @@ namespace osu.Game.Rulesets.Yoso.Extensions
 
         private static bool canBeDuplicated(AdofaiEventType type)
         {
-            // An event type counts as duplicable only when its numeric value is above 17, so the
+            // An event type counts as duplicable only when it comes after EditorComment, so the
             // enum order matters here.
-            return (int)type > 17;
+            return type > AdofaiEventType.EditorComment;
         }
 
         private static string getAudioErrorString(AdofaiFileError error, string fileName)
