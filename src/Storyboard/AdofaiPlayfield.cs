@@ -229,9 +229,9 @@ namespace osu.Game.Rulesets.Yoso.Storyboard
 
         public void AddEffects(EffectsDataSet effects)
         {
-            // This relies on the enum order: only filters whose value is above 12 take an
+            // This relies on the enum order: only filters that come after SuperDot take an
             // intensity.
-            bool hasIntensityParameter(AdofaiFilter filter) => (int)filter > 12;
+            bool hasIntensityParameter(AdofaiFilter filter) => filter > AdofaiFilter.SuperDot;
 
             if (PostProcessingContainer is PostProcessingContainer ppc)
             {
