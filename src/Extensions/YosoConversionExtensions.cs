@@ -789,7 +789,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     LockScale = a.GetLockScale(),
                     BlendMode = a.BlendMode,
                     OriginalSize = isText ? new[] { 0, 0 } : getImageResolution(imageSizeCache, directoryPath, imageName),
-                    MaskingType = a.MaskingType ?? 0,
+                    MaskingType = a.MaskingType ?? AdofaiMaskingType.None,
                     UseMaskingDepth = a.UseMaskingDepth == Toggle.Enabled,
                     MaskingBackDepth = a.MaskingBackDepth ?? -1,
                     MaskingFrontDepth = a.MaskingFrontDepth ?? -1,
