@@ -1195,7 +1195,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     int holdNumber = isHold ? 1 : 0;
                     // Holds encode (1 + 2*Loops) * DistanceMultiplier / 10. For example, Loops 1
                     // and DistanceMultiplier 100 give 3 * 100 / 10 = 30.
-                    int distMultiplier = isHold ? ((1 + (t.TileInfo.HoldInfo.Loops * 2)) * t.TileInfo.HoldInfo.DistanceMultiplier / 10) : 0;
+                    int holdDistance = isHold ? ((1 + (t.TileInfo.HoldInfo.Loops * 2)) * t.TileInfo.HoldInfo.DistanceMultiplier / 10) : 0;
 
                     var twirl = t.Twirl ? 1 : 0;
 
@@ -1205,7 +1205,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                             // The first field packs tile kind (1 basic, 2 midspin), twirl digit,
                             // hold digit and hold distance into one number, for example "10130".
                             // The second field is 2 for playable tiles and 1 otherwise.
-                            streamWriter.WriteLine($"1{twirl}{holdNumber}{distMultiplier},{(t.Playable ? 2 : 1)},{beatMapTime},1,0");
+                            streamWriter.WriteLine($"1{twirl}{holdNumber}{holdDistance},{(t.Playable ? 2 : 1)},{beatMapTime},1,0");
                             break;
 
                         default:
