@@ -536,22 +536,22 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             // Track Offsets
             var trackOffsets = new List<TrackOffset>();
 
-            foreach (var position in positionTracks)
+            foreach (var positionTrack in positionTracks)
             {
-                var convertedPositions = getArrayFromObject(position.PositionOffset);
-                var relativeTo = position.GetTrackPositionRelativity();
+                var positionOffset = getArrayFromObject(positionTrack.PositionOffset);
+                var relativeTo = positionTrack.GetTrackPositionRelativity();
 
                 // Skips offsets that are relative to this tile and move by zero.
-                if (relativeTo.RelativityTile != TileRelativity.ThisTile || (convertedPositions != null && (convertedPositions[0] != 0 || convertedPositions[1] != 0)))
+                if (relativeTo.RelativityTile != TileRelativity.ThisTile || (positionOffset != null && (positionOffset[0] != 0 || positionOffset[1] != 0)))
                 {
                     trackOffsets.Add(new TrackOffset
                     {
-                        Floor = position.Floor,
-                        X = getArrayFromObject(position.PositionOffset)?[0] ?? 0,
-                        Y = getArrayFromObject(position.PositionOffset)?[1] ?? 0,
-                        EditorOnly = position.EditorOnly == Toggle.Enabled,
-                        JustThisTile = position.JustThisTile == Toggle.Enabled,
-                        RelativeFrom = getFloorNumber(tiles.Count, relativeTo.RelativityTile, position.Floor, relativeTo.Offset),
+                        Floor = positionTrack.Floor,
+                        X = getArrayFromObject(positionTrack.PositionOffset)?[0] ?? 0,
+                        Y = getArrayFromObject(positionTrack.PositionOffset)?[1] ?? 0,
+                        EditorOnly = positionTrack.EditorOnly == Toggle.Enabled,
+                        JustThisTile = positionTrack.JustThisTile == Toggle.Enabled,
+                        RelativeFrom = getFloorNumber(tiles.Count, relativeTo.RelativityTile, positionTrack.Floor, relativeTo.Offset),
                     });
                 }
             }
