@@ -536,22 +536,22 @@ namespace osu.Game.Rulesets.Yoso.Extensions
             // Track Offsets
             var trackOffsets = new List<TrackOffset>();
 
-            foreach (var position in positionTracks)
+            foreach (var positionTrack in positionTracks)
             {
-                var convertedPositions = getArrayFromObject(position.PositionOffset);
-                var relativeTo = position.GetTrackPositionRelativity();
+                var positionOffset = getArrayFromObject(positionTrack.PositionOffset);
+                var relativeTo = positionTrack.GetTrackPositionRelativity();
 
                 // Skips offsets that are relative to this tile and move by zero.
-                if (relativeTo.RelativityTile != TileRelativity.ThisTile || (convertedPositions != null && (convertedPositions[0] != 0 || convertedPositions[1] != 0)))
+                if (relativeTo.RelativityTile != TileRelativity.ThisTile || (positionOffset != null && (positionOffset[0] != 0 || positionOffset[1] != 0)))
                 {
                     trackOffsets.Add(new TrackOffset
                     {
-                        Floor = position.Floor,
-                        X = getArrayFromObject(position.PositionOffset)?[0] ?? 0,
-                        Y = getArrayFromObject(position.PositionOffset)?[1] ?? 0,
-                        EditorOnly = position.EditorOnly == Toggle.Enabled,
-                        JustThisTile = position.JustThisTile == Toggle.Enabled,
-                        RelativeFrom = getFloorNumber(tiles.Count, relativeTo.RelativityTile, position.Floor, relativeTo.Offset),
+                        Floor = positionTrack.Floor,
+                        X = getArrayFromObject(positionTrack.PositionOffset)?[0] ?? 0,
+                        Y = getArrayFromObject(positionTrack.PositionOffset)?[1] ?? 0,
+                        EditorOnly = positionTrack.EditorOnly == Toggle.Enabled,
+                        JustThisTile = positionTrack.JustThisTile == Toggle.Enabled,
+                        RelativeFrom = getFloorNumber(tiles.Count, relativeTo.RelativityTile, positionTrack.Floor, relativeTo.Offset),
                     });
                 }
             }
@@ -789,7 +789,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     LockScale = a.GetLockScale(),
                     BlendMode = a.BlendMode,
                     OriginalSize = isText ? new[] { 0, 0 } : getImageResolution(imageSizeCache, directoryPath, imageName),
-                    MaskingType = a.MaskingType ?? 0,
+                    MaskingType = a.MaskingType ?? AdofaiMaskingType.None,
                     UseMaskingDepth = a.UseMaskingDepth == Toggle.Enabled,
                     MaskingBackDepth = a.MaskingBackDepth ?? -1,
                     MaskingFrontDepth = a.MaskingFrontDepth ?? -1,
@@ -1195,7 +1195,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                     int holdNumber = isHold ? 1 : 0;
                     // Holds encode (1 + 2*Loops) * DistanceMultiplier / 10. For example, Loops 1
                     // and DistanceMultiplier 100 give 3 * 100 / 10 = 30.
-                    int distMultiplier = isHold ? ((1 + (t.TileInfo.HoldInfo.Loops * 2)) * t.TileInfo.HoldInfo.DistanceMultiplier / 10) : 0;
+                    int holdDistance = isHold ? ((1 + (t.TileInfo.HoldInfo.Loops * 2)) * t.TileInfo.HoldInfo.DistanceMultiplier / 10) : 0;
 
                     var twirl = t.Twirl ? 1 : 0;
 
@@ -1205,7 +1205,7 @@ namespace osu.Game.Rulesets.Yoso.Extensions
                             // The first field packs tile kind (1 basic, 2 midspin), twirl digit,
                             // hold digit and hold distance into one number, for example "10130".
                             // The second field is 2 for playable tiles and 1 otherwise.
-                            streamWriter.WriteLine($"1{twirl}{holdNumber}{distMultiplier},{(t.Playable ? 2 : 1)},{beatMapTime},1,0");
+                            streamWriter.WriteLine($"1{twirl}{holdNumber}{holdDistance},{(t.Playable ? 2 : 1)},{beatMapTime},1,0");
                             break;
 
                         default:
