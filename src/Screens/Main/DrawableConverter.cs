@@ -320,7 +320,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main
             {
                 public readonly BindableBool IsActive = new();
 
-                private Box bg = null!;
+                private Box fill = null!;
 
                 /// <summary>
                 /// The provider may be missing, so every use falls back to cyan.
@@ -336,7 +336,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main
                     BorderThickness = 3;
                     BorderColour = colourProvider?.Colour1 ?? Color4.Cyan;
 
-                    Child = bg = new Box
+                    Child = fill = new Box
                     {
                         RelativeSizeAxes = Axes.Both,
                         AlwaysPresent = true
@@ -348,7 +348,7 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main
                     base.LoadComplete();
                     // Passing true applies the colour at once, so a value set before loading is
                     // shown straight away.
-                    IsActive.BindValueChanged(active => bg.Colour = active.NewValue ? colourProvider?.Colour1 ?? Color4.Cyan : Color4.Transparent, true);
+                    IsActive.BindValueChanged(active => fill.Colour = active.NewValue ? colourProvider?.Colour1 ?? Color4.Cyan : Color4.Transparent, true);
                 }
             }
         }
