@@ -259,18 +259,18 @@ namespace osu.Game.Rulesets.Yoso.Screens.Main.Converter
                 missingImages.AddRange(YosoConversionExtensions.CopySprites(storyboardSprites, set.DirectoryPath, tempOutput));
                 if (missingImages.Any())
                 {
-                    string text = string.Empty;
+                    string imageNames = string.Empty;
 
-                    foreach (string s in missingImages)
+                    foreach (string image in missingImages)
                     {
-                        text += s + ", ";
+                        imageNames += image + ", ";
                     }
                     // Removes the trailing ", ". For example, "a.png, b.png, " becomes "a.png,
                     // b.png". This is reached only when the list is non-empty, so the string has
                     // at least two characters.
-                    text = text[..^2];
+                    imageNames = imageNames[..^2];
 
-                    setResult.Warnings.Add("Missing images: " + text + ".");
+                    setResult.Warnings.Add("Missing images: " + imageNames + ".");
                 }
 
                 if (token.IsCancellationRequested)
