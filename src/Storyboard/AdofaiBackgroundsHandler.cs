@@ -145,8 +145,8 @@ namespace osu.Game.Rulesets.Yoso.Storyboard
             // A parallax of 100 gives 0 and the image stays put. A parallax of 0 gives 1 and the
             // image follows the camera fully. 25 gives 0.75. A null vector counts as 0. Values
             // outside 0–100 are clamped.
-            float parallaxX = (Math.Clamp(parallaxVector!.GetValueOrDefault().X, 0, 100) - 100) / -100;
-            float parallaxY = (Math.Clamp(parallaxVector!.GetValueOrDefault().Y, 0, 100) - 100) / -100;
+            float parallaxX = (Math.Clamp(parallaxVector.GetValueOrDefault().X, 0, 100) - 100) / -100;
+            float parallaxY = (Math.Clamp(parallaxVector.GetValueOrDefault().Y, 0, 100) - 100) / -100;
 
             Position = (playfieldState.CameraPosition + cameraPositionAtStart) * new Vector2(parallaxX, parallaxY);
         }
