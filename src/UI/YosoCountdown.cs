@@ -39,8 +39,8 @@ namespace osu.Game.Rulesets.Yoso.UI
             sample = samples.Get(@"Gameplay/catch-banana");
         }
 
-        public void AddState(CountdownStateEnum s, double time)
-            => states.Add(new CountdownState(s), time);
+        public void AddState(CountdownStateEnum state, double time)
+            => states.Add(new CountdownState(state), time);
 
         protected override void Update()
         {
@@ -61,10 +61,10 @@ namespace osu.Game.Rulesets.Yoso.UI
             lastFrameTime = time;
         }
 
-        private void changeStateTo(CountdownStateEnum s, bool playSample)
+        private void changeStateTo(CountdownStateEnum state, bool playSample)
         {
-            Text = s.GetDescription();
-            if (s != CountdownStateEnum.None && playSample)
+            Text = state.GetDescription();
+            if (state != CountdownStateEnum.None && playSample)
                 sample?.Play();
         }
 
