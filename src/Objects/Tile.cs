@@ -134,13 +134,13 @@ namespace osu.Game.Rulesets.Yoso.Objects
         /// </summary>
         public void AddTransforms(IEnumerable<TileTransformBatch> batches)
         {
-            foreach (var b in batches)
+            foreach (var batch in batches)
             {
-                if (b.RotationOffset is float rotation) rotations.Add(rotation, b.StartTime, b.Duration, b.Easing);
-                if (b.XOffset is float x) xOffsets.Add(x, b.StartTime, b.Duration, b.Easing);
-                if (b.YOffset is float y) yOffsets.Add(y, b.StartTime, b.Duration, b.Easing);
-                if (b.Scale is Vector2 scale) scales.Add(scale, b.StartTime, b.Duration, b.Easing);
-                if (b.Opacity is float opacity) opacities.Add(opacity, b.StartTime, b.Duration, b.Easing);
+                if (batch.RotationOffset is float rotation) rotations.Add(rotation, batch.StartTime, batch.Duration, batch.Easing);
+                if (batch.XOffset is float x) xOffsets.Add(x, batch.StartTime, batch.Duration, batch.Easing);
+                if (batch.YOffset is float y) yOffsets.Add(y, batch.StartTime, batch.Duration, batch.Easing);
+                if (batch.Scale is Vector2 scale) scales.Add(scale, batch.StartTime, batch.Duration, batch.Easing);
+                if (batch.Opacity is float opacity) opacities.Add(opacity, batch.StartTime, batch.Duration, batch.Easing);
             }
         }
 
