@@ -113,7 +113,7 @@ public abstract partial class DrawableHoldPath : CompositeDrawable
             // counter-clockwise. For example, clockwise with offset 90 and 1 loop sweeps 450
             // degrees.
             var endAngle = startAngle + (
-                ((start is BasicTile b ? b.AngleOffset : 0) + start.HoldLoops * 360) * (start.Clockwise ? 1 : -1)
+                ((start is BasicTile basicTile ? basicTile.AngleOffset : 0) + start.HoldLoops * 360) * (start.Clockwise ? 1 : -1)
             );
             var angle = Interpolation.ValueAt(progress, startAngle, endAngle, 0, 1);
 
