@@ -42,13 +42,13 @@ namespace osu.Game.Rulesets.Yoso.Edit.Blueprints
             bool clockWise = lastPathPart == null ? true : (lastPathPart.Reverse ? !lastPathPart.ClockWise : lastPathPart.ClockWise);
             // Subtracting 180 turns the new segment back toward the previous tail before the angle
             // offset is applied.
-            var angleOffsetPosition = ((lastPathPart?.Rotation ?? 0) + (angleOffset * (clockWise ? 1 : -1)) - 180).GetSafeAngle();
+            var rotation = ((lastPathPart?.Rotation ?? 0) + (angleOffset * (clockWise ? 1 : -1)) - 180).GetSafeAngle();
 
             var position = lastPathPart == null ? Vector2.Zero : lastPathPart.Position.GetPathPartTailPosition(lastPathPart.Rotation);
 
             // Offsets are summed in playfield space and then scaled, matching the selection
             // blueprint's placement.
-            piece.Position = (position + movingContent.Position + PathPartSelectionBlueprint.GetRotatedOffset(angleOffsetPosition)) * scale;
+            piece.Position = (position + movingContent.Position + PathPartSelectionBlueprint.GetRotatedOffset(rotation)) * scale;
             piece.Scale = scale;
             piece.Rotation = ((lastPathPart?.Rotation ?? 0) + (angleOffset * (clockWise ? 1 : -1)) - 180).GetSafeAngle();
         }
