@@ -24,7 +24,7 @@ namespace osu.Game.Rulesets.Yoso.Graphics.PostProcessing
         /// </summary>
         public Action<Texture> Action;
 
-        #region Filtes
+        #region Filters
 
         private readonly VHSShader vhs;
         private readonly TimeShader funk;
